@@ -1,0 +1,28 @@
+/// <summary>
+/// Values are implicit, so inserting a tag renumbers every later one.
+/// </summary>
+public enum JALTALORDebugTag {
+	DEFAULT,
+	
+	SIMULATOR,
+	SIMULATOR_INTERNAL_ERROR,
+	SIMULATOR_LOG_FILES,
+	SIMULATOR_SYSTEM_CHECK,
+	SIMULATOR_LOAD,
+	SIMULATOR_INPUT,
+	SIMULATOR_OUTPUT_MOTION,                       
+    SIMULATOR_STATE,
+
+    SIMULATOR_STATE_AULA,
+    SIMULATOR_STATE_AULA_CLOSING,
+    SIMULATOR_STATE_AULA_EXERCISE,
+	
+	LAUNCHER,
+	LAUNCHER_SYSTEM_CHECK,	
+	
+	ERROR,
+
+    WS,
+
+	HARDWARE
+}
