@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.IO;
-using Cerberus;
 
 /// <summary>
 /// One folder of a version-controlled update. It checks the folder's reported URL and revision
@@ -378,7 +377,7 @@ public class RepositoryPath{
 		try {
 			// When a forced installation is required, the version files are read even if they are
 			// missing. The resulting exception leads to the catch below.
-			if ((filemanager.existFile ((absoluteRepositoryPath () + "\\SMKVersion.txt").Replace ("\\\\", "\\")) && filemanager.existFile ((absoluteExecutablePath () + "\\SMKVersion.txt").Replace ("\\\\", "\\"))) || Cerberus.Cerberus.ForcedInstallationRequired()) {
+			if ((filemanager.existFile ((absoluteRepositoryPath () + "\\SMKVersion.txt").Replace ("\\\\", "\\")) && filemanager.existFile ((absoluteExecutablePath () + "\\SMKVersion.txt").Replace ("\\\\", "\\"))) || Cerberus.ForcedInstallationRequired()) {
 			    string versionRepo = (filemanager.readFile ((absoluteRepositoryPath () + "\\SMKVersion.txt").Replace ("\\\\", "\\")) [0]);
 			    string versionLocal = (filemanager.readFile ((absoluteExecutablePath () + "\\SMKVersion.txt").Replace ("\\\\", "\\")) [0]);
 			    console.Log("Accept move directory:");
@@ -387,14 +386,14 @@ public class RepositoryPath{
 			    if (!string.IsNullOrEmpty(UpdaterStatus.Instance.SimulatorCurrentVersion)){
 			        console.Log("VersionCurrent: "+UpdaterStatus.Instance.SimulatorCurrentVersion);
 			    }
-			    if (versionRepo.Contains(versionLocal) && !Cerberus.Cerberus.ForcedInstallationRequired ()) {
+			    if (versionRepo.Contains(versionLocal) && !Cerberus.ForcedInstallationRequired ()) {
 					console.LogWarning (">>>> SVN folder " + svnFolder + " is not going to be moved because " + absoluteExecutablePath () + " is already up to date.");
 					moving = false;
 					return false; 
 				}
 				moving = true;
 				manager.setAnyMoving ();	
-			} else if (!filemanager.existFile ((absoluteRepositoryPath () + "\\SMKVersion.txt").Replace ("\\\\", "\\")) && !filemanager.isOlderThan (svnFolder, absoluteExecutablePath ()) && !Cerberus.Cerberus.ForcedInstallationRequired ()) {
+			} else if (!filemanager.existFile ((absoluteRepositoryPath () + "\\SMKVersion.txt").Replace ("\\\\", "\\")) && !filemanager.isOlderThan (svnFolder, absoluteExecutablePath ()) && !Cerberus.ForcedInstallationRequired ()) {
 				console.LogWarning (">>>> SVN folder " + svnFolder + " is not going to be moved because " + absoluteExecutablePath () + " is already up to date.");
 				moving = false;
 				return false; 
@@ -405,7 +404,7 @@ public class RepositoryPath{
 			return true;
 
 		} catch {
-			if (!filemanager.isOlderThan (svnFolder, absoluteExecutablePath ()) && !Cerberus.Cerberus.ForcedInstallationRequired ()) {
+			if (!filemanager.isOlderThan (svnFolder, absoluteExecutablePath ()) && !Cerberus.ForcedInstallationRequired ()) {
 				console.LogWarning (">>>> SVN folder " + svnFolder + " is not going to be moved because " + absoluteExecutablePath () + " is already up to date.");
 				moving = false;
 				return false;
@@ -658,14 +657,14 @@ public class RepositoryPath{
 	/// </summary>
 	public virtual bool CorrectSMKVersionFile(){
 		try{
-			if (string.IsNullOrEmpty(Cerberus.Cerberus.GetRequiredVersionID())){
+			if (string.IsNullOrEmpty(Cerberus.GetRequiredVersionID())){
 				return true;
 			}
             if (!filemanager.existFile(absoluteRepositoryPath() + "\\" + "SMKVersion.txt".Replace("\\\\", "\\"))){
                 console.LogError("RepositoryPath: CorrectSMKVersion failed -> " + absoluteRepositoryPath() + " : smkversion file does not exist.");
                 return false;
             }            
-            if (filemanager.readFile((absoluteRepositoryPath() + "\\SMKVersion.txt").Replace("\\\\", "\\"))[0].Equals(Cerberus.Cerberus.GetRequiredVersionID()))
+            if (filemanager.readFile((absoluteRepositoryPath() + "\\SMKVersion.txt").Replace("\\\\", "\\"))[0].Equals(Cerberus.GetRequiredVersionID()))
             {
                 return true;
             }

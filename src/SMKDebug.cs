@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using UnityEngine;
 using SMKCOM;
+using Debug = UnityEngine.Debug;
 using System.Reflection;
 using System.Linq;
 

@@ -27,8 +27,8 @@ public class CacheCleaner
   {
     filemanager = FileManagerFacade.Instance;
     repositoryStructure = RepositoryStructure.Instance;
-    root=repositoryStructure.GetRootPath(overridelocal:false);
-    repository=repositoryStructure.GetRootPath(overridelocal:false, rawpath:true);
+    root=repositoryStructure.GetRootPath(false);
+    repository=repositoryStructure.GetRootPath(false, true);
   }
   
   /// <summary>
@@ -96,7 +96,7 @@ public class CourierPercentageProgress
   
   private CourierPercentageProgress()
   {
-    this.updaterstate = new EnvironmentVariable(key:"UpdaterState", defvalue:"Empty", text:CLocalizationServer.Get("upd_checking_repository"));
+    this.updaterstate = new EnvironmentVariable(name:"UpdaterState", default_value:"Empty", active_value:CLocalizationServer.Get("upd_checking_repository"));
     progressbar = MonoSingleton<PercentageProgressBar>.Instance;
     // The bar stays hidden until the first non-negative percentage arrives.
     progressbar.setShow(false);

@@ -1,5 +1,4 @@
 using System;
-using com.jaltalor.cerberus.support;
 using HutongGames.PlayMaker;
 
 namespace Updater.PlayMaker.Actions
@@ -25,7 +24,7 @@ namespace Updater.PlayMaker.Actions
             {
                 Log("SystemCheck Start");
                 WS wS = new SystemCheckLauncherWS();
-                WSResult wSResult = wS.SynchronousExecution();
+                WS.WSResult wSResult = wS.SynchronousExecution();
                 // A return code of 1 is only logged; codes above 1 end the launch.
                 if (wSResult.GetReturnCode() > 0)
                 {

@@ -1,4 +1,3 @@
-using com.jaltalor.cerberus.support;
 using HutongGames.PlayMaker;
 
 namespace Updater.PlayMaker.Actions

@@ -50,7 +50,7 @@ namespace Updater.PlayMaker.Actions
 		{
 			// This filter must match the one in the loop below, or the per-repository shares will
 			// not add up to 100.
-			int total = rootPaths.getlist().Where(p => !p.CurrentRevisionIsLastRevision() || p.isCheckRevisionError() || p.isCheckRepositoryError() || rootPaths.IsThereAFatalErrorMoving() || !p.CorrectJALTALORVersionFile()).ToArray().Length;
+			int total = rootPaths.getlist().Where(p => !p.CurrentRevisionIsLastRevision() || p.isCheckRevisionError() || p.isCheckRepositoryError() || rootPaths.IsThereAFatalErrorMoving() || !p.CorrectSMKVersionFile()).ToArray().Length;
 			console.LogWarning("DownloadFromRepository: repositories to download: " + total);
 			
 			// Each repository gets an equal share of 100 percent, so four stale repositories give
@@ -65,7 +65,7 @@ namespace Updater.PlayMaker.Actions
 			List<Action> actions = new List<Action>();
 			foreach(RepositoryPath rootPath in rootPaths.getlist())
 			{
-				if (rootPath.isCheckRevisionError() || rootPath.isCheckRepositoryError() || rootPaths.IsThereAFatalErrorMoving() || !rootPath.CurrentRevisionIsLastRevision() || !rootPath.CorrectJALTALORVersionFile())
+				if (rootPath.isCheckRevisionError() || rootPath.isCheckRepositoryError() || rootPaths.IsThereAFatalErrorMoving() || !rootPath.CurrentRevisionIsLastRevision() || !rootPath.CorrectSMKVersionFile())
 				{
 					// The lambda captures the foreach variable, which C# 5 and later scope per
 					// iteration, so each queued action keeps its own repository.

@@ -1,4 +1,3 @@
-using SimulationCL.SystemCheck;
 using Updater;
 using Updater.PlayMaker.Actions;
 using UnityEngine;

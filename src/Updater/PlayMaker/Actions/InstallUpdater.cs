@@ -1,4 +1,3 @@
-using Updater.Configuration;
 using Updater;
 using Updater.PlayMaker.Actions;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Updater.Configuration;
 using Updater;
 using Updater.PlayMaker.Actions;
 using UnityEngine;
