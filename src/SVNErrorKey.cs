@@ -3,5 +3,5 @@ public enum SVNErrorKey {
     /// Kinds of version-control failure, from registration to server refusal.
     /// </summary>
     NotRegistered, RepoNotFound, BadConnection, SwitchError, RelocationError,
-	AuthorizationFailed, ServerDenyConnection
+	AuthorizationFailed, ServerDenyConnection, OutOfScope, RestartApplication
 }
