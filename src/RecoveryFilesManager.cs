@@ -11,6 +11,17 @@ using UnityEngine;
 public class RecoveryFilesManager
 {
 	private static RecoveryFilesManager instance;
+
+	/// <summary>
+	/// Files of the list that LoadConfiguration does not require to exist.
+	/// </summary>
+	public static string ApplicationTXTFile = "Application.txt";
+	public static string ConfigTXTFile = "config.txt";
+
+	/// <summary>
+	/// Root element of the simulator's Application.xml parameter file.
+	/// </summary>
+	public static string ConfigurationKeyName = "Configuration";
 	
 	private string[] _RecoveryFiles;
 

@@ -1,0 +1,29 @@
+/// <summary>
+/// Tags of SMKDebug, with the names of JALTALORDebugTag. The name is what reaches the remote log,
+/// so JALTALORDebug maps one enum onto the other by name.
+/// </summary>
+public enum SMKDebugTag {
+	DEFAULT,
+	
+	SIMULATOR,
+	SIMULATOR_INTERNAL_ERROR,
+	SIMULATOR_LOG_FILES,
+	SIMULATOR_SYSTEM_CHECK,
+	SIMULATOR_LOAD,
+	SIMULATOR_INPUT,
+	SIMULATOR_OUTPUT_MOTION,
+	SIMULATOR_STATE,
+
+	SIMULATOR_STATE_AULA,
+	SIMULATOR_STATE_AULA_CLOSING,
+	SIMULATOR_STATE_AULA_EXERCISE,
+	
+	LAUNCHER,
+	LAUNCHER_SYSTEM_CHECK,
+	
+	ERROR,
+
+	WS,
+
+	HARDWARE
+}
