@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Xml;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A fresh install root in a temporary folder, made as a user makes one: the launcher's data files, the
+/// settings written by the configurator from example/settings (with the test's changes), and an svn
+/// repository made with svnadmin. Run starts the built Launcher.exe in it, as the README does.
+/// </summary>
+public class TestRoot
+{
+    public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../.."));
+    public static readonly string Build = Path.Combine(Repo, "root");
+
+    public readonly string Dir;
+    public readonly string RepositoryUrl;
+
+    public TestRoot(Action<XmlDocument> configure = null)
+    {
+        Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "launcher-test-" + Path.GetRandomFileName())).FullName;
+        foreach (string folder in new[] { "Data", "Launcher_Data" })
+            Copy(Path.Combine(Build, folder), Path.Combine(Dir, folder));
+        string repository = Path.Combine(Dir, "repository");
+        Exec("svnadmin", "create \"" + repository + "\"");
+        RepositoryUrl = "file://" + repository;
+        string settings = Path.Combine(Dir, "settings");
+        Copy(Path.Combine(Repo, "example/settings"), settings);
+        XmlDocument config = new XmlDocument();
+        config.Load(Path.Combine(settings, "config.xml"));
+        config.DocumentElement["repository_url"].InnerText = RepositoryUrl;
+        if (configure != null)
+            configure(config);
+        config.Save(Path.Combine(settings, "config.xml"));
+        Exec("mono", "\"" + Path.Combine(Build, "Configurator.exe") + "\" \"" + settings + "\" \"" + Dir + "\"");
+    }
+
+    /// <summary>
+    /// Sets a node of config.xml, creating it when the plain source has none.
+    /// </summary>
+    public static Action<XmlDocument> Set(string node, string value)
+    {
+        return config => (config.DocumentElement[node] ?? (XmlElement)config.DocumentElement.AppendChild(config.CreateElement(node))).InnerText = value;
+    }
+
+    /// <summary>
+    /// Commits the files of a folder tree (relative path -> content) to the repository.
+    /// </summary>
+    public void Commit(string message, params string[] pathsAndContents)
+    {
+        string work = Path.Combine(Path.GetTempPath(), "launcher-wc-" + Path.GetRandomFileName());
+        Exec("svn", "checkout -q \"" + RepositoryUrl + "\" \"" + work + "\"");
+        for (int i = 0; i < pathsAndContents.Length; i += 2)
+        {
+            string file = Path.Combine(work, pathsAndContents[i]);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, pathsAndContents[i + 1]);
+        }
+        Exec("svn", "add -q --force \"" + work + "\"");
+        Exec("svn", "commit -q -m \"" + message + "\" \"" + work + "\"");
+        Directory.Delete(work, true);
+    }
+
+    /// <summary>
+    /// Runs Launcher.exe in this root until it ends by itself; returns what it printed.
+    /// </summary>
+    public string Run(params string[] args)
+    {
+        return Exec("mono", "--debug \"" + Path.Combine(Build, "Launcher.exe") + "\" " + string.Join(" ", args), Dir, 120000, true);
+    }
+
+    public string In(string relative)
+    {
+        return Path.Combine(Dir, relative);
+    }
+
+    public static string Exec(string file, string arguments, string workingDirectory = null, int timeout = 60000, bool anyExitCode = false)
+    {
+        ProcessStartInfo info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = workingDirectory ?? Environment.CurrentDirectory };
+        info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(Build, "libwinpath.so");
+        using (Process process = Process.Start(info))
+        {
+            System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync();
+            string output = process.StandardOutput.ReadToEnd();
+            Assert.True(process.WaitForExit(timeout), file + " " + arguments + " did not end");
+            output += error.Result;
+            Assert.True(anyExitCode || process.ExitCode == 0, file + " " + arguments + " failed: " + output);
+            return output;
+        }
+    }
+
+    static void Copy(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (string file in Directory.GetFiles(from))
+            File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+        foreach (string folder in Directory.GetDirectories(from))
+            Copy(folder, Path.Combine(to, Path.GetFileName(folder)));
+    }
+}
