@@ -40,9 +40,6 @@ public class LocalizationServer : CLocalizationServer
     {
         localizationHandler.RemoveLanguageTexts(dictionaryName);
     }
-    /// <summary>
-    /// Parsed dictionaries are only gathered locally and never reach the handler.
-    /// </summary>
     public override void NotStaticLoadLanguageFiles(Dictionary<string, string> dictionaryFileNamesOfNames)
     {
         Dictionary<string, Dictionary<string, string>> dicDictionaries = new Dictionary<string, Dictionary<string, string>>();
@@ -52,6 +49,7 @@ public class LocalizationServer : CLocalizationServer
             FileReader.ParseFileAsStringStringDictionary(dictionaryFileNamesOfNames[topic], out dic, false, !String.IsNullOrEmpty(lang));
             dicDictionaries[topic] = dic;
         }
+        localizationHandler.AddLanguageTexts(dicDictionaries);
     }
     public override void NotStaticUnloadLanguageFiles(List<string> dictionaryNames)
     {

@@ -354,6 +354,7 @@ public class SavedParametersManager
 			
 			StreamReader sr = new StreamReader(rootpath);
 			StringReader reader = new StringReader(sr.ReadToEnd());
+			sr.Close();
 			string fileContents = reader.ReadToEnd();
 			
 			XmlDocument doc = new XmlDocument();
@@ -390,7 +391,7 @@ public class SavedParametersManager
 						string referencedTag = nameattr.Substring(0,indexOfUnderscore);
 						string targetName = nameattr.Substring(indexOfUnderscore + 1 );
 						
-						if ( targetTag.ToLower().Equals(referencedTag.ToLower()) && !parameters.ContainsKey(targetName))
+						if ( targetTag.ToLower().Equals(referencedTag.ToLower()) && !parameters.ContainsKey(nameattr))
 						{
 							// The entry is stored under the full name, tag prefix included.
 							parameters.Add(nameattr, textreturn);
