@@ -58,7 +58,7 @@ public static class Launcher
             new CleanUpdaterLog(), new CheckUser(), new CheckExecutionInstances(), new IsSecondExecutionMode { secondExecution = new FsmBool() },
             new KillPreviousSVN(), new LoadConfiguration(), new InitUpdaterVariables(), new ReadCurrentVersion(), new CheckingServices(),
             new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.CheckingRepository), upgrading = new FsmEnum(UpdaterModes.RepositoryPathForCerberus) },
-            new InitRepositoryPaths { RestartPath = no }, new CheckLicenceManager(), new LaunchBatch(), new DisableMute { Disable = no }, new CloseApplication());
+            new InitRepositoryPaths { RestartPath = no }, new CheckLicenceManager(), new LaunchBatch(), new DisableMute { Disable = no });
         Pass(fsm, "Updater", UpdaterModes.UpdatingUpdater, yes, "Application", "Launch");
         Pass(fsm, "Application", UpdaterModes.UpdatingApplication, no, "Launch", "Launch");
         Chain(fsm, "Launch", null,
@@ -74,7 +74,8 @@ public static class Launcher
     }
 
     /// <summary>
-    /// One repository pass in a mode: check the paths, download, revert to temp and install when needed.
+    /// One repository pass in a mode: check the paths, download when not coherent and check them again, then
+    /// revert to temp and install when needed.
     /// "upgraded" is where the pass goes when the updater itself is being upgraded, "done" otherwise.
     /// </summary>
     static void Pass(Fsm fsm, string p, UpdaterModes mode, FsmBool restart, string upgraded, string done)
@@ -84,15 +85,20 @@ public static class Launcher
             new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.CheckingRepository), upgrading = new FsmEnum(mode) },
             new InitRepositoryPaths { RestartPath = restart }, new CheckInstallation(), new CheckRepositoryLastRevision());
         fsm.AddState(p + ".Coherence", new CheckRepositoryCoherence { IsNotCoherent = Event(p + ".Download"), coherent = scratch })
-            .AddTransition(p + ".Download", p + ".Download.0").AddTransition("FINISHED", p + ".Done");
+            .AddTransition(p + ".Download", p + ".Download.0").AddTransition("FINISHED", p + ".Revert.0");
         fsm.AddState(p + ".Download.0", new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.Downloading), upgrading = new FsmEnum(UpdaterModes.NoChange) })
             .AddTransition("FINISHED", p + ".InstallBefore");
         fsm.AddState(p + ".InstallBefore", new InstallBeforeDownload { continueDownloading = Event(p + ".Continue"), install = scratch })
-            .AddTransition(p + ".Continue", p + ".Get.0").AddTransition("FINISHED", p + ".HasToInstall");
-        Chain(fsm, p + ".Get", p + ".HasToInstall",
+            .AddTransition(p + ".Continue", p + ".Get.0").AddTransition("FINISHED", p + ".Get.0");
+        Chain(fsm, p + ".Get", p + ".Downloaded",
             new IsDownloadAllowed { notContinueDownloading = Event(p + ".Skip"), download = scratch }, new DownloadFromRepository(),
+            new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.CheckingRepository), upgrading = new FsmEnum(UpdaterModes.NoChange) },
+            new InitRepositoryPaths { RestartPath = new FsmBool() }, new CheckRepositoryLastRevision());
+        fsm.AddState(p + ".Downloaded", new CheckRepositoryCoherence { IsNotCoherent = Event(p + ".Malformed"), coherent = scratch })
+            .AddTransition(p + ".Malformed", p + ".Malformed").AddTransition("FINISHED", p + ".Revert.0");
+        Chain(fsm, p + ".Revert", p + ".HasToInstall",
             new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.Reverting), upgrading = new FsmEnum(UpdaterModes.NoChange) },
-            new IsRevertAllowed { NotContinueReverting = Event(p + ".Skip"), revert = scratch }, new RevertFromRepository());
+            new IsRevertAllowed { NotContinueReverting = Event(p + ".Skip"), revert = scratch }, new RevertFromRepository(), new CloseApplication());
         fsm.AddState(p + ".HasToInstall", new HasToInstall { GoInstall = Event(p + ".Install"), Install = scratch })
             .AddTransition(p + ".Install", p + ".Install.0").AddTransition("FINISHED", p + ".Done");
         Chain(fsm, p + ".Install", p + ".Installed",

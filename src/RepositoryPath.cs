@@ -593,8 +593,8 @@ public class RepositoryPath{
 		if (filemanager.existDirectory(this.absoluteExecutablePath()) && filemanager.existDirectory(oldDirectory + path)){				
 			filemanager.DeleteDirectory(this.absoluteExecutablePath());
 		}
-		// The move runs only when tempSvnFolder does not exist.
-		if (!filemanager.existDirectory(tempSvnFolder)){
+		// The .svn parked next to the folder is put back.
+		if (filemanager.existDirectory(tempSvnFolder)){
 			if (!(res = filemanager.MoveDirectory(tempSvnFolder, targetSvnFolder,false))){
 				console.LogError("RepositoryPath: recoverOldDirectories>>>> ERROR: Recovering " + tempSvnFolder + ".");			
 			}

@@ -35,7 +35,7 @@ public class TestRoot
         if (configure != null)
             configure(config);
         config.Save(Path.Combine(settings, "config.xml"));
-        Exec("mono", "\"" + Path.Combine(Build, "Configurator.exe") + "\" \"" + settings + "\" \"" + Dir + "\"", settings);
+        Exec("mono", "\"" + Path.Combine(Build, "Configurator.exe") + "\" \"" + settings + "\" \"" + Dir + "\"", Dir);
     }
 
     /// <summary>
