@@ -33,6 +33,8 @@ public class SVNManager : MonoSingleton<SVNManager>
         _URL = url;
         _username = username;
         _password = password;
+        SVNCensor._username = username;
+        SVNCensor._password = password;
         _svnPath = svnPath;
         _svnName = svnExeName;
         _rev = -1;

@@ -62,6 +62,8 @@ public class RepositoryTests
         Assert.True(File.Exists(root.In("AssetBundles/common/c.bundle")));
         Assert.True(Directory.Exists(root.In("DownloadCache/Application/.svn")));
         Assert.False(Directory.Exists(root.In("temp")) || Directory.Exists(root.In("old")));
+        Assert.Contains("--password", File.ReadAllText(root.In("SVN.log")));
+        Assert.DoesNotContain("--password \"launcher\"", File.ReadAllText(root.In("SVN.log")));
 
         string second = root.Run();
         Assert.Contains("[FSM] Application.Revert.2", second);
