@@ -43,7 +43,7 @@ public class RepositoryTests
         config.Load(root.In("settings/config.xml"));
         config.DocumentElement["repository_url"].InnerText = url;
         config.Save(root.In("settings/config.xml"));
-        TestRoot.Exec("mono", "\"" + Path.Combine(TestRoot.Build, "Configurator.exe") + "\" \"" + root.In("settings") + "\" \"" + root.Dir + "\"");
+        TestRoot.Exec("mono", "\"" + Path.Combine(TestRoot.Build, "Configurator.exe") + "\" \"" + root.In("settings") + "\" \"" + root.Dir + "\"", root.Dir);
     }
 
     static string Version(TestRoot root)
