@@ -23,7 +23,7 @@ public class TestRoot
     {
         Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "launcher-test-" + Path.GetRandomFileName())).FullName;
         foreach (string folder in new[] { "Data", "Launcher_Data" })
-            Copy(Path.Combine(Build, folder), Path.Combine(Dir, folder));
+            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder), Path.Combine(Dir, folder));
         string repository = Path.Combine(Dir, "repository");
         Exec("svnadmin", "create \"" + repository + "\"");
         RepositoryUrl = "file://" + repository;
