@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Xunit;
 
@@ -79,6 +80,8 @@ public class TestRoot
 
     public static string Exec(string file, string arguments, string workingDirectory = null, int timeout = 60000, bool anyExitCode = false)
     {
+        // Mono looks for a bare program name in the current folder first, where tests leave dummies.
+        file = Environment.GetEnvironmentVariable("PATH").Split(':').Select(folder => Path.Combine(folder, file)).FirstOrDefault(File.Exists) ?? file;
         ProcessStartInfo info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = workingDirectory ?? Environment.CurrentDirectory };
         info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(Build, "libwinpath.so");
         using (Process process = Process.Start(info))
