@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// State of the download: downloading is allowed, and reverting too, since every download ends with
 /// the revert of the working copies into temp.
@@ -8,19 +6,12 @@ public class Downloading :UpdaterState
 {				
 	public Downloading()
 	{
-		ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-		RecoverState();
-		console.LogControl(getStateText() + " Starts: ");
+		Starts();
 	}
 	
 	public Downloading(string previousState)
 	{
-		RecoverState();
-		if (!string.IsNullOrEmpty(previousState))
-		{
-			ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-			console.LogControl(previousState + " Ends.");
-		}
+		Replaces(previousState);
 	}
 	
 	public sealed override bool isRevertingAllowed()
@@ -60,18 +51,8 @@ public class Downloading :UpdaterState
 	
 	public sealed override void RecoverState()
 	{
-		StateText = (string.IsNullOrEmpty(CLocalizationServer.Get("upd_downloading"))) ? "upd_downloading" : CLocalizationServer.Get("upd_downloading").Replace("\\n", "\n");
-		StateAnimateText stateText = MonoSingleton<StateAnimateText>.Instance;
-		stateText.SetUpdateText(StateText);
-		ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-		console.AddTitleToConsole(StateText);
-		console.EnableConsole(true);
 		// The download rate and the downloaded size are shown only in this state.
-		DownloadWidthRate downloadWidth = MonoSingleton<DownloadWidthRate>.Instance;
-		downloadWidth.ShowDownloadRate(true);
-		DownloadedMemory downloadedMemory = MonoSingleton<DownloadedMemory>.Instance;
-		downloadedMemory.ShowDownloadedMemory(true);
 		// Thirty frames per second keep the progress bar and the state text animation smooth.
-		Application.targetFrameRate = 30;
+		ShowWorkingScreen("upd_downloading", true, 30);
 	}
 }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Stable state between phases and after the simulator is launched: every repository operation may
 /// run from here and the mode may change.
@@ -8,9 +6,7 @@ public class FreePermission :UpdaterState
 {				
 	public FreePermission()
 	{
-		ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-		RecoverState();
-		console.LogControl(getStateText() + " Starts: ");
+		Starts();
 	}
 	
 	public FreePermission(string previousState, bool title = false)
@@ -69,17 +65,7 @@ public class FreePermission :UpdaterState
 	
 	public sealed override void RecoverState()
 	{
-		StateText = (string.IsNullOrEmpty(CLocalizationServer.Get("upd_ready"))) ? "upd_ready" : CLocalizationServer.Get("upd_ready").Replace("\\n", "\n");
-		StateAnimateText stateText = MonoSingleton<StateAnimateText>.Instance;
-		stateText.SetUpdateText(StateText);
-		ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-		console.AddTitleToConsole(StateText);
-		console.EnableConsole(true);
-		DownloadWidthRate downloadWidth = MonoSingleton<DownloadWidthRate>.Instance;
-		downloadWidth.ShowDownloadRate(false);
-		DownloadedMemory downloadedMemory = MonoSingleton<DownloadedMemory>.Instance;
-		downloadedMemory.ShowDownloadedMemory(false);
 		// Ten frames per second, as on the launch screen: the launcher stays light while idle.
-		Application.targetFrameRate = 10;
+		ShowWorkingScreen("upd_ready", false, 10);
 	}
 }

@@ -123,16 +123,7 @@ public class ProcessManager
 	/// </summary>
 	public void ExecuteBatch(string command, string workingDirectory)
 	{
-		ProcessLauncher launcher;
-		if (IsWindows)
-		{
-			launcher = new ProcessLauncher(command, true, workingDirectory, "cmd", "/c " + command, true);
-		}
-		else
-		{
-			launcher = new ProcessLauncher(command, true, workingDirectory, "/bin/sh", "-c " + Quote(command), true);
-		}
-		Start(launcher);
+		StartInShell(command, workingDirectory, command, "-c " + Quote(command));
 	}
 
 	/// <summary>
@@ -162,15 +153,7 @@ public class ProcessManager
 	/// </summary>
 	public void LaunchSncUpdater()
 	{
-		string folder = Directory.GetCurrentDirectory();
-		if (IsWindows)
-		{
-			Start(new ProcessLauncher(UpdaterBatchFileName, true, folder, "cmd", "/c " + UpdaterBatchFileName, true));
-		}
-		else
-		{
-			Start(new ProcessLauncher(UpdaterBatchFileName, true, folder, "/bin/sh", UpdaterBatchFileName, true));
-		}
+		StartInShell(UpdaterBatchFileName, Directory.GetCurrentDirectory(), UpdaterBatchFileName, UpdaterBatchFileName);
 	}
 
 	public void ExecuteRemoteCommand()
@@ -190,6 +173,22 @@ public class ProcessManager
 	public void KillRemoteCommand()
 	{
 		KillProcessByNameCMD(RemoteCommandFileName);
+	}
+
+	/// <summary>
+	/// Runs through the system shell, under name: "cmd /c command" on Windows, "/bin/sh shArguments"
+	/// elsewhere.
+	/// </summary>
+	private void StartInShell(string name, string folder, string command, string shArguments)
+	{
+		if (IsWindows)
+		{
+			Start(new ProcessLauncher(name, true, folder, "cmd", "/c " + command, true));
+		}
+		else
+		{
+			Start(new ProcessLauncher(name, true, folder, "/bin/sh", shArguments, true));
+		}
 	}
 
 	private bool Start(ProcessLauncher launcher)

@@ -4,12 +4,8 @@
 /// </summary>
 public class RepositoryPathForCerberus : UpdatingMode
 {
-	public RepositoryPathForCerberus()
+	public RepositoryPathForCerberus() : base("upd_mode_cerberus")
 	{
-		StateText = (string.IsNullOrEmpty(CLocalizationServer.Get("upd_mode_cerberus"))) ? "upd_mode_cerberus" : CLocalizationServer.Get("upd_mode_cerberus").Replace("\\n", "\n");
-		// The mode text titles the screen and the console box.
-		MonoSingleton<TitleStateAnimateText>.Instance.SetUpdateText(StateText);
-		MonoSingleton<ConsoleAnimateText>.Instance.AddModeToConsole(StateText);
 	}
 
 	public sealed override bool isUpgradingUpdater()

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// State of RevertFromRepository: only reverting the working copies into temp is allowed.
 /// </summary>
@@ -7,19 +5,12 @@ public class Reverting :UpdaterState
 {				
 	public Reverting()
 	{
-		ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-		RecoverState();
-		console.LogControl(getStateText() + " Starts: ");
+		Starts();
 	}
 	
 	public Reverting(string previousState)
 	{
-		RecoverState();
-		if (!string.IsNullOrEmpty(previousState))
-		{
-			ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-			console.LogControl(previousState + " Ends.");
-		}
+		Replaces(previousState);
 	}
 	
 	/// <summary>
@@ -32,7 +23,7 @@ public class Reverting :UpdaterState
 		lock (this)
 		{
 			string modeText = MonoSingleton<UpdaterStatus>.Instance.upgrading.StateText;
-			StateText = (string.IsNullOrEmpty(CLocalizationServer.Get(modeText))) ? modeText : CLocalizationServer.Get(modeText).Replace("\\n", "\n");
+			StateText = Localized(modeText);
 			MonoSingleton<StateAnimateText>.Instance.SetUpdateText(StateText);
 		}
 	}
@@ -74,17 +65,7 @@ public class Reverting :UpdaterState
 	
 	public sealed override void RecoverState()
 	{
-		StateText = (string.IsNullOrEmpty(CLocalizationServer.Get("upd_revert"))) ? "upd_revert" : CLocalizationServer.Get("upd_revert").Replace("\\n", "\n");
-		StateAnimateText stateText = MonoSingleton<StateAnimateText>.Instance;
-		stateText.SetUpdateText(StateText);
-		ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-		console.AddTitleToConsole(StateText);
-		console.EnableConsole(true);
-		DownloadWidthRate downloadWidth = MonoSingleton<DownloadWidthRate>.Instance;
-		downloadWidth.ShowDownloadRate(false);
-		DownloadedMemory downloadedMemory = MonoSingleton<DownloadedMemory>.Instance;
-		downloadedMemory.ShowDownloadedMemory(false);
 		// Thirty frames per second keep the progress bar and the state text animation smooth.
-		Application.targetFrameRate = 30;
+		ShowWorkingScreen("upd_revert", false, 30);
 	}
 }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// First state of the launcher, while the start is guarded, the configuration loaded and Cerberus
 /// asked; no repository work may run yet, only the mode may change.
@@ -8,19 +6,12 @@ public class StartingExecution :UpdaterState
 {				
 	public StartingExecution()
 	{
-		ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-		RecoverState();
-		console.LogControl(getStateText() + " Starts: ");
+		Starts();
 	}
 	
 	public StartingExecution(string previousState)
 	{
-		RecoverState();
-		if (!string.IsNullOrEmpty(previousState))
-		{
-			ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-			console.LogControl(previousState + " Ends.");
-		}
+		Replaces(previousState);
 	}
 	
 	public sealed override bool isRevertingAllowed()
@@ -60,17 +51,7 @@ public class StartingExecution :UpdaterState
 	
 	public sealed override void RecoverState()
 	{
-		StateText = (string.IsNullOrEmpty(CLocalizationServer.Get("upd_starting"))) ? "upd_starting" : CLocalizationServer.Get("upd_starting").Replace("\\n", "\n");
-		StateAnimateText stateText = MonoSingleton<StateAnimateText>.Instance;
-		stateText.SetUpdateText(StateText);
-		ConsoleAnimateText console = MonoSingleton<ConsoleAnimateText>.Instance;
-		console.AddTitleToConsole(StateText);
-		console.EnableConsole(true);
-		DownloadWidthRate downloadWidth = MonoSingleton<DownloadWidthRate>.Instance;
-		downloadWidth.ShowDownloadRate(false);
-		DownloadedMemory downloadedMemory = MonoSingleton<DownloadedMemory>.Instance;
-		downloadedMemory.ShowDownloadedMemory(false);
 		// Ten frames per second, as on the launch screen: nothing but the state text moves.
-		Application.targetFrameRate = 10;
+		ShowWorkingScreen("upd_starting", false, 10);
 	}
 }

@@ -4,12 +4,8 @@
 /// </summary>
 public class StartingLauncher : UpdatingMode
 {
-	public StartingLauncher()
+	public StartingLauncher() : base("upd_mode_starting")
 	{
-		StateText = (string.IsNullOrEmpty(CLocalizationServer.Get("upd_mode_starting"))) ? "upd_mode_starting" : CLocalizationServer.Get("upd_mode_starting").Replace("\\n", "\n");
-		// The mode text titles the screen and the console box.
-		MonoSingleton<TitleStateAnimateText>.Instance.SetUpdateText(StateText);
-		MonoSingleton<ConsoleAnimateText>.Instance.AddModeToConsole(StateText);
 	}
 
 	public sealed override bool isUpgradingUpdater()

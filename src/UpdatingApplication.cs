@@ -3,12 +3,8 @@
 /// </summary>
 public class UpdatingApplication : UpdatingMode
 {
-	public UpdatingApplication()
+	public UpdatingApplication() : base("upd_mode_application")
 	{
-		StateText = (string.IsNullOrEmpty(CLocalizationServer.Get("upd_mode_application"))) ? "upd_mode_application" : CLocalizationServer.Get("upd_mode_application").Replace("\\n", "\n");
-		// The mode text titles the screen and the console box.
-		MonoSingleton<TitleStateAnimateText>.Instance.SetUpdateText(StateText);
-		MonoSingleton<ConsoleAnimateText>.Instance.AddModeToConsole(StateText);
 	}
 
 	public sealed override bool isUpgradingUpdater()

@@ -10,6 +10,16 @@ public abstract class UpdatingMode
 	public string StateText { get; set; }
 
 	/// <summary>
+	/// Takes the mode's localized text, which titles the screen and the console box.
+	/// </summary>
+	protected UpdatingMode(string key)
+	{
+		StateText = UpdaterState.Localized(key);
+		MonoSingleton<TitleStateAnimateText>.Instance.SetUpdateText(StateText);
+		MonoSingleton<ConsoleAnimateText>.Instance.AddModeToConsole(StateText);
+	}
+
+	/// <summary>
 	/// True while the launcher's own folder is the one being updated.
 	/// </summary>
 	public abstract bool isUpgradingUpdater();

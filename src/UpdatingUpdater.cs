@@ -4,12 +4,8 @@
 /// </summary>
 public class UpdatingUpdater : UpdatingMode
 {
-	public UpdatingUpdater()
+	public UpdatingUpdater() : base("upd_mode_updater")
 	{
-		StateText = (string.IsNullOrEmpty(CLocalizationServer.Get("upd_mode_updater"))) ? "upd_mode_updater" : CLocalizationServer.Get("upd_mode_updater").Replace("\\n", "\n");
-		// The mode text titles the screen and the console box.
-		MonoSingleton<TitleStateAnimateText>.Instance.SetUpdateText(StateText);
-		MonoSingleton<ConsoleAnimateText>.Instance.AddModeToConsole(StateText);
 	}
 
 	public sealed override bool isUpgradingUpdater()
