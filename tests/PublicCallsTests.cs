@@ -2,30 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // The public calls the launcher does not start itself, in process.
 public class PublicCallsTests
 {
-    // Works in the root with the launcher's scene.
-    static TestRoot Enter(TestRoot root)
-    {
-        Environment.CurrentDirectory = root.Dir;
-        Drop();
-        PlayerLoop.Reset();
-        Launcher.CreateScene();
-        return root;
-    }
-
-    // Drops the cached UpdaterConfiguration and RepositoryStructure (private statics).
-    static void Drop()
-    {
-        foreach (Type type in new[] { typeof(UpdaterConfiguration), typeof(RepositoryStructure) })
-            type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
     static void Encrypted(TestRoot root, string file, string xml)
     {
         string plain = Path.GetTempFileName(), target = root.In("Launcher_Data/configuration/" + file);
@@ -53,7 +35,7 @@ public class PublicCallsTests
     [Fact]
     public void SimulatorConfigurationMergesTheProductFilesOfEveryAvailableProduct()
     {
-        TestRoot root = Enter(new TestRoot(c => c.DocumentElement["AvailableProductModels"].InnerXml = "<value>xpi</value><value>xb</value>"));
+        TestRoot root = new TestRoot(c => c.DocumentElement["AvailableProductModels"].InnerXml = "<value>xpi</value><value>xb</value>").Enter();
         Product(root, "xpi", "Product", P("Product_Id", "7"), P("Configuration_ProductRoot", "base"), P("Configuration_AvailableLanguages", "en", "ES"), P("Product_AvailableExercises", "ex1"));
         Product(root, "xpi_es", "Configuration", P("Product_Id", "9"), P("Configuration_Language", "es"), P("Configuration_Country", "es"));
         Product(root, "base", "Product", P("Product_Id", "8"), P("Configuration_AvailableCountries", "es", "pt"));
@@ -115,7 +97,7 @@ public class PublicCallsTests
         File.AppendAllText(root.In("Launcher_Data/configuration/localization/en_Lang.txt"),
             "\nt4_hello = {Name}, you have {count}\nt4_alias = {T4_HELLO}\nt4_chain = {t4_alias}\nt4_dangling = {t4_missing}\n");
         File.WriteAllText(root.In("extra.txt"), "t4_hello = Hi {name}\n");
-        Enter(root);
+        root.Enter();
         CLocalizationServer server = CLocalizationServer.GetSingleton();
 
         Assert.Equal("Ana, you have 3", server.NotStaticGet("T4_chain", new Dictionary<string, string> { { "name", "Ana" }, { "COUNT", "3" } }));
@@ -133,7 +115,7 @@ public class PublicCallsTests
     [Fact]
     public void ErrorMessagesComeFromTheDescriptionsFileAndTheTexts()
     {
-        Enter(new TestRoot());
+        new TestRoot().Enter();
         ErrorCodesManager.LoadErrorDescriptions();
         string group, code, message;
         bool interrupt;
@@ -195,7 +177,7 @@ public class PublicCallsTests
     [Fact]
     public void MetaServerTellsObserversOfServersAndServersTellTheirObservers()
     {
-        Enter(new TestRoot());
+        new TestRoot().Enter();
         Recorder early = new Recorder(), late = new Recorder(), observer = new Recorder();
         MetaServer.AddMetaObserver(typeof(Server), early);
         Assert.Throws<ArgumentException>(() => MetaServer.AddServer(typeof(Server), "not a server"));
@@ -219,7 +201,7 @@ public class PublicCallsTests
     [Fact]
     public void BundlePathsCombineTheSelectedCountriesLanguagesAndProducts()
     {
-        Enter(new TestRoot());
+        new TestRoot().Enter();
         RepositoryStructure structure = RepositoryStructure.Instance;
         structure.SetLanguageBundlesRelativePaths(new List<string> { "ES" });
         structure.SetProductBundlesRelativePaths(new List<string> { "xpi" });
@@ -230,6 +212,6 @@ public class PublicCallsTests
         Assert.Equal(names.Select(n => "/AssetBundles/" + n).Concat(names.Select(n => "/AssetBundles/Scenario/city/" + n)), structure.GetBundlesPaths(true));
         Assert.Equal(new[] { "common", "en/ES", "es/es", "xpi/xpi" }.Select(n => "DownloadCache/AssetBundles/Vehicle/Car/" + n), structure.GetAllVehiclePaths(true, true));
 
-        Drop();
+        TestRoot.DropCachedStatics();
     }
 }

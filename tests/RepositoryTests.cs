@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Xml;
 using Xunit;
 
 /// <summary>
@@ -32,18 +31,6 @@ public class RepositoryTests
         File.WriteAllText(plain, "<Configuration />");
         Assert.True(Encryption.CreateEncryptedFile(plain, encrypted));
         TestRoot.Exec("svn", "import -q -m xml \"" + encrypted + "\" \"" + root.RepositoryUrl + "/" + prefix + "Application/Simescar_Data/configuration/Application.xml\"");
-    }
-
-    /// <summary>
-    /// Points config.xml at another repository URL, written by the configurator as a user does.
-    /// </summary>
-    static void Reconfigure(TestRoot root, string url)
-    {
-        XmlDocument config = new XmlDocument();
-        config.Load(root.In("settings/config.xml"));
-        config.DocumentElement["repository_url"].InnerText = url;
-        config.Save(root.In("settings/config.xml"));
-        TestRoot.Exec("mono", "\"" + Path.Combine(TestRoot.Build, "Configurator.exe") + "\" \"" + root.In("settings") + "\" \"" + root.Dir + "\"", root.Dir);
     }
 
     static string Version(TestRoot root)
@@ -83,13 +70,13 @@ public class RepositoryTests
         Layout(root, "trunk/", "trunk-1");
         Layout(root, "b/", "b-1");
         File.WriteAllText(root.In("Launcher_Data/configuration/AvailablePaths.txt"), "Application\n");
-        Reconfigure(root, root.RepositoryUrl + "/trunk");
+        root.Configure(TestRoot.Set("repository_url", root.RepositoryUrl + "/trunk"));
         string output = root.Run();
         Assert.Contains("Path: /Application URL: " + root.RepositoryUrl + "/trunk/Application Revision:", output);
         Assert.DoesNotContain("Path: /AssetBundles/common", output);
         Assert.Equal("trunk-1", Version(root));
 
-        Reconfigure(root, root.RepositoryUrl + "/b");
+        root.Configure(TestRoot.Set("repository_url", root.RepositoryUrl + "/b"));
         output = root.Run();
         Assert.Contains("Wrong URL '" + root.RepositoryUrl + "/trunk/Application'", output);
         Assert.Contains("Switch>>", output);
@@ -98,7 +85,7 @@ public class RepositoryTests
 
         string moved = root.In("moved");
         TestRoot.Exec("cp", "-a \"" + root.In("repository") + "\" \"" + moved + "\"");
-        Reconfigure(root, "file://" + moved + "/b");
+        root.Configure(TestRoot.Set("repository_url", "file://" + moved + "/b"));
         output = root.Run();
         Assert.Contains("Relocate>>", output);
         Assert.DoesNotContain("were useless", output);
@@ -117,7 +104,7 @@ public class RepositoryTests
         Assert.False(File.Exists(root.In("DownloadCache/Application/Simescar.exe")));
 
         root = NewRoot();
-        Reconfigure(root, "svn://127.0.0.1:9");
+        root.Configure(TestRoot.Set("repository_url", "svn://127.0.0.1:9"));
         output = root.Run();
         Assert.Contains("Connection refused", output);
         Assert.Contains("[FSM] Application.Malformed", output);

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using Updater.PlayMaker.Actions;
@@ -32,7 +31,7 @@ public class StartAndLicenceTests
         TestRoot waiting = new TestRoot(c => { TestRoot.Set("Branch", "-1")(c); TestRoot.Set("repository_url", "svn://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/r")(c); });
         ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + LauncherExe + "\" -complete") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = waiting.Dir };
         info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(TestRoot.Build, "libwinpath.so");
-        using (Process svn = Dummy("svn"))
+        using (Process svn = TestRoot.Dummy("svn"))
         using (Process first = Process.Start(info))
         {
             try
@@ -62,8 +61,8 @@ public class StartAndLicenceTests
     public void ProblematicProcessesAreKilledBeforeInstalling()
     {
         // What KillProcessesBeforeInstalling calls: the processes of problematicprocesses.xml (Simescar.exe).
-        UseRoot(new TestRoot());
-        using (Process simulator = Dummy("Simescar"))
+        new TestRoot().Enter();
+        using (Process simulator = TestRoot.Dummy("Simescar"))
         {
             ProcessKiller.Instance.KillProcesses();
             Assert.True(simulator.WaitForExit(5000), "Simescar still runs");
@@ -165,7 +164,7 @@ public class StartAndLicenceTests
     public void CheckSimAnswerIsReadAndActedOn()
     {
         TestRoot root = new TestRoot();
-        UseRoot(root);
+        root.Enter();
         Assert.Equal(0, Cerberus.ReadCheckSimResponse("<CHECK_SIM_RESPONSE><ACTIVE>true</ACTIVE><DOWNLOAD>1</DOWNLOAD><UPDATE>true</UPDATE>" +
             "<CLOSE>true</CLOSE><MUTE>1</MUTE><REQUIRED_VERSION_ID>4.5.1</REQUIRED_VERSION_ID><SVN_SIM_REVISION>12</SVN_SIM_REVISION>" +
             "<BATCH>echo done &gt; batch.txt</BATCH><PARAMETERS><PARAMETER><NAME>Configuration_Country</NAME><VALUE>es</VALUE><VALUE>fr</VALUE></PARAMETER>" +
@@ -197,29 +196,5 @@ public class StartAndLicenceTests
         Assert.False(Cerberus.IsExecutionAllowed() || Cerberus.IsDownloadAllowed() || Cerberus.IsUpdateAllowed() || Cerberus.isBatch() || Cerberus.MutedExecution());
         Assert.Equal("", Cerberus.GetRequiredVersionID());
         Assert.Null(Cerberus.GetValuesOfParameter("Configuration_Country"));
-    }
-
-    /// <summary>
-    /// In-process calls read the root's settings: work in it and drop the cached configuration and
-    /// repository structure (private statics) so they are read again there; a fresh scene.
-    /// </summary>
-    static void UseRoot(TestRoot root)
-    {
-        Environment.CurrentDirectory = root.Dir;
-        typeof(UpdaterConfiguration).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(RepositoryStructure).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        PlayerLoop.Reset();
-        Launcher.CreateScene();
-    }
-
-    /// <summary>
-    /// A process that waits a minute under that name (a copy of sleep).
-    /// </summary>
-    static Process Dummy(string name)
-    {
-        string file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "launcher-dummy-" + Path.GetRandomFileName())).FullName, name);
-        File.Copy("/bin/sleep", file);
-        TestRoot.Exec("chmod", "+x \"" + file + "\"");
-        return Process.Start(new ProcessStartInfo(file, "60") { UseShellExecute = false });
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Xunit;
 
@@ -28,15 +29,43 @@ public class TestRoot
         string repository = Path.Combine(Dir, "repository");
         Exec("svnadmin", "create \"" + repository + "\"");
         RepositoryUrl = "file://" + repository;
-        string settings = Path.Combine(Dir, "settings");
-        Copy(Path.Combine(Repo, "example/settings"), settings);
+        Copy(Path.Combine(Repo, "example/settings"), In("settings"));
+        Configure(config => { config.DocumentElement["repository_url"].InnerText = RepositoryUrl; if (configure != null) configure(config); });
+    }
+
+    /// <summary>
+    /// Changes the plain settings and writes the root's encrypted ones with the configurator.
+    /// </summary>
+    public void Configure(Action<XmlDocument> configure)
+    {
         XmlDocument config = new XmlDocument();
-        config.Load(Path.Combine(settings, "config.xml"));
-        config.DocumentElement["repository_url"].InnerText = RepositoryUrl;
-        if (configure != null)
-            configure(config);
-        config.Save(Path.Combine(settings, "config.xml"));
-        Exec("mono", "\"" + Path.Combine(Build, "Configurator.exe") + "\" \"" + settings + "\" \"" + Dir + "\"", Dir);
+        config.Load(In("settings/config.xml"));
+        configure(config);
+        config.Save(In("settings/config.xml"));
+        Exec("mono", "\"" + Path.Combine(Build, "Configurator.exe") + "\" \"" + In("settings") + "\" \"" + Dir + "\"", Dir);
+    }
+
+    /// <summary>
+    /// Makes this root the in-process program's: its working directory, a fresh scene, and the
+    /// cached configuration statics dropped.
+    /// </summary>
+    public TestRoot Enter()
+    {
+        Environment.CurrentDirectory = Dir;
+        DropCachedStatics();
+        UnityEngine.PlayerLoop.Reset();
+        Launcher.CreateScene();
+        return this;
+    }
+
+    /// <summary>
+    /// Drops the configuration, repository structure and progress the program caches in private
+    /// statics, so the next use reads the current root.
+    /// </summary>
+    public static void DropCachedStatics()
+    {
+        foreach (Type type in new[] { typeof(UpdaterConfiguration), typeof(RepositoryStructure), typeof(CourierPercentageProgress) })
+            type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>
@@ -76,6 +105,17 @@ public class TestRoot
     public string In(string relative)
     {
         return Path.Combine(Dir, relative);
+    }
+
+    /// <summary>
+    /// A process that waits a minute under that name (a copy of sleep).
+    /// </summary>
+    public static Process Dummy(string name)
+    {
+        string file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "launcher-dummy-" + Path.GetRandomFileName())).FullName, name);
+        File.Copy("/bin/sleep", file);
+        Exec("chmod", "+x \"" + file + "\"");
+        return Process.Start(new ProcessStartInfo(file, "60") { UseShellExecute = false });
     }
 
     public static string Exec(string file, string arguments, string workingDirectory = null, int timeout = 60000, bool anyExitCode = false)

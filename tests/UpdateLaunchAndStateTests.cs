@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -97,7 +96,7 @@ public class UpdateLaunchAndStateTests
         Cerberus.ForceInstallationByKeyBoard(false);
 
         // F5 kills svn; F12 kills the simulator only while the user's authorization is awaited.
-        Process svn = Sleeper(root, "svn"), sim = Sleeper(root, "Simescar.exe");
+        Process svn = TestRoot.Dummy("svn"), sim = TestRoot.Dummy("Simescar.exe");
         EnvironmentVariable authorization = UpdaterStatus.UserAuthorization;
         try
         {
@@ -141,16 +140,11 @@ public class UpdateLaunchAndStateTests
     }
 
     /// <summary>
-    /// A fresh scene for the root, with the cached configuration statics dropped (private statics
-    /// reset here), behind the licence check with the test's own answer.
+    /// The root's in-process program, behind the licence check with the test's own answer.
     /// </summary>
     static void Behind(TestRoot root, string answer)
     {
-        PlayerLoop.Reset();
-        Environment.CurrentDirectory = root.Dir;
-        foreach (Type type in new[] { typeof(UpdaterConfiguration), typeof(RepositoryStructure), typeof(CourierPercentageProgress) })
-            type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Launcher.CreateScene();
+        root.Enter();
         Cerberus.ReadCheckSimResponse(answer);
     }
 
@@ -178,14 +172,6 @@ public class UpdateLaunchAndStateTests
     {
         Input.Press(key);
         PlayerLoop.RunFrame();
-    }
-
-    static Process Sleeper(TestRoot root, string name)
-    {
-        string file = root.In(name);
-        File.Copy("/bin/sleep", file);
-        TestRoot.Exec("chmod", "+x \"" + file + "\"");
-        return Process.Start(new ProcessStartInfo(file, "30") { UseShellExecute = false });
     }
 
     static bool WaitFor(Func<bool> done)
