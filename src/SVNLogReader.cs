@@ -97,13 +97,13 @@ public class SVNLogReader
         string outputReadedLog = string.Empty;
         string outputReadedLogErrors = string.Empty;
 
-        // Peek returns -1 when nothing can be read, so this reads only what is available now, not
-        // the whole stream.
-        while (process.StandardOutput.Peek() > -1)
+        // Each stream is read until svn closes it, so standard output is drained while svn writes
+        // and the loops end when svn has finished (or was killed).
+        while (!process.StandardOutput.EndOfStream)
         {
             outputReadedLog = outputReadedLog + process.StandardOutput.ReadLine() + "\n";
         }
-        while (process.StandardError.Peek() > -1)
+        while (!process.StandardError.EndOfStream)
         {
             outputReadedLogErrors = outputReadedLogErrors + process.StandardError.ReadLine() + "\n";
         }

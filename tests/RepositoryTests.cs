@@ -42,10 +42,12 @@ public class RepositoryTests
     public void FreshRootInstallsOnceThenStaysCoherentUntilTheNextCommit()
     {
         TestRoot root = NewRoot();
-        Layout(root, "", "1.0.0");
+        // svn lists more than a pipe's buffer holds while it checks these out.
+        Layout(root, "", "1.0.0", Enumerable.Range(0, 2000).SelectMany(i => new[] { "Application/f" + i + ".bin", "x" }).ToArray());
         string first = root.Run();
         Assert.Contains("[FSM] Application.Install.5", first);
         Assert.Equal("sim", File.ReadAllText(root.In("Application/Simescar.exe")));
+        Assert.Equal(2000, Directory.GetFiles(root.In("Application"), "f*.bin").Length);
         Assert.True(File.Exists(root.In("AssetBundles/common/c.bundle")));
         Assert.True(Directory.Exists(root.In("DownloadCache/Application/.svn")));
         Assert.False(Directory.Exists(root.In("temp")) || Directory.Exists(root.In("old")));

@@ -126,12 +126,14 @@ public class TestRoot
         info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(Build, "libwinpath.so");
         using (Process process = Process.Start(info))
         {
-            System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync();
-            string output = process.StandardOutput.ReadToEnd();
-            Assert.True(process.WaitForExit(timeout), file + " " + arguments + " did not end");
-            output += error.Result;
-            Assert.True(anyExitCode || process.ExitCode == 0, file + " " + arguments + " failed: " + output);
-            return output;
+            System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync(), output = process.StandardOutput.ReadToEndAsync();
+            bool ended = process.WaitForExit(timeout);
+            if (!ended)
+                process.Kill();
+            Assert.True(ended, file + " " + arguments + " did not end");
+            string text = output.Result + error.Result;
+            Assert.True(anyExitCode || process.ExitCode == 0, file + " " + arguments + " failed: " + text);
+            return text;
         }
     }
 
