@@ -10,10 +10,12 @@ public static class SVNCensor
 
     public static string Censor(string text)
     {
-        // An empty user name or password would make Replace throw.
-        if (_username.IsNotNull() && _password.IsNotNull() && text.IsNotNull())
-            return text.Replace(_username, "********").Replace(_password, "********");
-        else
-            return text;            
+        // Only a user name or password that is not empty is masked: Replace cannot take an empty
+        // string.
+        if (!string.IsNullOrEmpty(_username) && text.IsNotNull())
+            text = text.Replace(_username, "********");
+        if (!string.IsNullOrEmpty(_password) && text.IsNotNull())
+            text = text.Replace(_password, "********");
+        return text;
     }
 }

@@ -161,6 +161,34 @@ public class StartAndLicenceTests
     }
 
     [Fact]
+    public void AnAnswerWithoutSvnCredentialsStillRunsSvn()
+    {
+        TestRoot root = new TestRoot();
+        root.Commit("layout", "Application/SMKVersion.txt", "1\n");
+        RunBehind(root, "<SVN_SIM_URL>" + root.RepositoryUrl + "</SVN_SIM_URL><SVN_SIM_REVISION>1</SVN_SIM_REVISION><SVN_EXT_URL>" + root.RepositoryUrl + "</SVN_EXT_URL>");
+        Assert.Contains("Arguments: checkout --username \"\" --password \"\"", File.ReadAllText(root.In("SVN.log")));
+    }
+
+    /// <summary>
+    /// The whole launcher FSM in the root's in-process program, behind the licence check: once
+    /// CheckLicenceManager has been refused, the test's own answer (allowing, with these elements) is read.
+    /// </summary>
+    static void RunBehind(TestRoot root, string elements)
+    {
+        root.Enter();
+        Fsm fsm = Launcher.BuildFsm(new GameObject("Updater").AddComponent<PlayMakerFSM>().Fsm);
+        fsm.StateEntered += state =>
+        {
+            if (state.Actions[0] is LaunchBatch)
+            {
+                Cerberus.ReadCheckSimResponse("<CHECK_SIM_RESPONSE><RETURN_CODE>0</RETURN_CODE><ACTIVE>true</ACTIVE><DOWNLOAD>true</DOWNLOAD><UPDATE>true</UPDATE>" + elements + "</CHECK_SIM_RESPONSE>");
+                Cerberus.isReady = true;
+            }
+        };
+        Assert.True(PlayerLoop.Run(() => fsm.Finished, 60));
+    }
+
+    [Fact]
     public void CheckSimAnswerIsReadAndActedOn()
     {
         TestRoot root = new TestRoot();

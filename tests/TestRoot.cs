@@ -59,13 +59,14 @@ public class TestRoot
     }
 
     /// <summary>
-    /// Drops the configuration, repository structure and progress the program caches in private
-    /// statics, so the next use reads the current root.
+    /// Drops the configuration, repository structure, progress and licence answer's repositories the
+    /// program caches in private statics, so the next use reads the current root.
     /// </summary>
     public static void DropCachedStatics()
     {
         foreach (Type type in new[] { typeof(UpdaterConfiguration), typeof(RepositoryStructure), typeof(CourierPercentageProgress) })
             type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(Cerberus).GetField("launcherWebServiceData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new LauncherWebServiceData());
     }
 
     /// <summary>
