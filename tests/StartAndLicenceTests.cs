@@ -169,6 +169,17 @@ public class StartAndLicenceTests
         Assert.Contains("Arguments: checkout --username \"\" --password \"\"", File.ReadAllText(root.In("SVN.log")));
     }
 
+    [Fact]
+    public void TheUpdaterFolderFollowsThePinnedSimulatorRevisionWhenTheAnswerGivesNoneOfItsOwn()
+    {
+        TestRoot root = new TestRoot();
+        root.Commit("r1", "ScnUpdater/SMKVersion.txt", "1\n", "Application/SMKVersion.txt", "1\n");
+        root.Commit("r2", "ScnUpdater/SMKVersion.txt", "2\n");
+        RunBehind(root, "<SVN_SIM_URL>" + root.RepositoryUrl + "</SVN_SIM_URL><SVN_SIM_REVISION>1</SVN_SIM_REVISION>" +
+            "<SVN_SIM_USERNAME>svnuser</SVN_SIM_USERNAME><SVN_SIM_PASSWORD>svnsecret</SVN_SIM_PASSWORD><SVN_EXT_URL>false</SVN_EXT_URL>");
+        Assert.Equal("1", TestRoot.Exec("svn", "info --show-item revision \"" + root.In("DownloadCache/ScnUpdater") + "\"").Trim());
+    }
+
     /// <summary>
     /// The whole launcher FSM in the root's in-process program, behind the licence check: once
     /// CheckLicenceManager has been refused, the test's own answer (allowing, with these elements) is read.

@@ -144,9 +144,9 @@ namespace Updater.PlayMaker.Actions
 				
 				string correctrevision = Cerberus.GetLauncherData().SVN_EXT_REVISION.ToString();
 				string correctURL = Cerberus.GetLauncherData().SVN_EXT_URL;
-				// An updater repository with no URL or revision of its own, or a URL of "false",
-				// falls back to the simulator URL and revision.
-				if (string.IsNullOrEmpty(correctrevision))
+				// An updater repository with no URL or revision of its own (revision -1: not
+				// supplied), or a URL of "false", falls back to the simulator URL and revision.
+				if (Cerberus.GetLauncherData().SVN_EXT_REVISION == -1)
 					correctrevision = Cerberus.GetLauncherData().SVN_SIM_REVISION.ToString();
 				if (string.IsNullOrEmpty(correctURL) || correctURL.ToLower().Equals("false"))
 					correctURL = Cerberus.GetLauncherData().SVN_SIM_URL;
