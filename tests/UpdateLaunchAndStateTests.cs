@@ -123,20 +123,27 @@ public class UpdateLaunchAndStateTests
     {
         TestRoot root = new TestRoot();
         File.WriteAllText(root.In("SVN1.log"), "oldest");
-        File.WriteAllText(root.In("Launcher_Data/output_log.txt"), "last run");
-        File.WriteAllText(root.In("Launcher_Data/output_log1.txt"), "run before");
         File.Delete(root.In("Launcher_Data/remote_log.txt"));
         string output = root.Run();
         Assert.Contains("Starting the launcher Ends.", output);
-        Assert.Equal("last run", File.ReadAllText(root.In("Launcher_Data/output_log1.txt")));
-        Assert.Equal("run before", File.ReadAllText(root.In("Launcher_Data/output_log2.txt")));
         Assert.Contains("The licence manager refused to check this simulator.", File.ReadAllText(root.In("Launcher_Data/remote_log.txt")));
 
         string firstSvnLog = File.ReadAllText(root.In("SVN.log"));
         Assert.Contains("Arguments: info", firstSvnLog);
-        root.Run();
+        string second = root.Run();
         Assert.StartsWith(firstSvnLog, File.ReadAllText(root.In("SVN1.log")));
         Assert.Equal("oldest", File.ReadAllText(root.In("SVN3.log")));
+        // The player log of each run is kept: the second's in output_log1.txt, the first's in output_log2.txt.
+        Assert.Contains(LauncherEnds(second), File.ReadAllText(root.In("Launcher_Data/output_log1.txt")));
+        Assert.Contains(LauncherEnds(output), File.ReadAllText(root.In("Launcher_Data/output_log2.txt")));
+    }
+
+    /// <summary>
+    /// The timed line a run prints when the launcher ends.
+    /// </summary>
+    static string LauncherEnds(string output)
+    {
+        return output.Split('\n').Single(line => line.Contains("Launcher Ends."));
     }
 
     /// <summary>

@@ -83,6 +83,19 @@ namespace UnityEngine
         private static readonly object s_Sync = new object();
         [ThreadStatic]
         private static bool s_Logging;
+        // The player log, <executable>_Data/output_log.txt, made new when the player starts.
+        private static readonly StreamWriter s_PlayerLog = OpenPlayerLog();
+
+        private static StreamWriter OpenPlayerLog()
+        {
+            System.Reflection.Assembly player = System.Reflection.Assembly.GetEntryAssembly();
+            string folder = player == null ? null : Path.Combine(Directory.GetCurrentDirectory(), Path.GetFileNameWithoutExtension(player.Location) + "_Data");
+            if (folder == null || !Directory.Exists(folder))
+            {
+                return null;
+            }
+            return new StreamWriter(new FileStream(Path.Combine(folder, "output_log.txt"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete)) { AutoFlush = true };
+        }
 
         public static void Log(object message)
         {
@@ -122,10 +135,15 @@ namespace UnityEngine
         private static void Write(object message, LogType type, string stackTrace = null)
         {
             string text = message == null ? "Null" : message.ToString();
+            string line = type == LogType.Log ? text : type + ": " + text;
             lock (s_Sync)
             {
-                Console.Out.WriteLine(type == LogType.Log ? text : type + ": " + text);
+                Console.Out.WriteLine(line);
                 Console.Out.Flush();
+                if (s_PlayerLog != null)
+                {
+                    s_PlayerLog.WriteLine(line);
+                }
             }
             // A callback that logs again is not called back for it.
             if (s_Logging)
