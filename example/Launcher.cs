@@ -46,9 +46,9 @@ public static class Launcher
     }
 
     /// <summary>
-    /// The launcher FSM: start guards, configuration, checks and the licence manager, then one repository
-    /// pass for the updater's own folder and one for the simulator's (check, download, revert, install),
-    /// then the launch. Every state goes to "Error" on ERROR.
+    /// The launcher FSM: start guards, configuration, checks (the installation once, against the paths of
+    /// both repositories) and the licence manager, then one repository pass for the updater's own folder
+    /// and one for the simulator's (check, download, revert, install), then the launch. Every state goes to "Error" on ERROR.
     /// </summary>
     public static Fsm BuildFsm(Fsm fsm)
     {
@@ -58,7 +58,7 @@ public static class Launcher
             new CleanUpdaterLog(), new CheckUser(), new CheckExecutionInstances(), new IsSecondExecutionMode { secondExecution = new FsmBool() },
             new KillPreviousSVN(), new LoadConfiguration(), new InitUpdaterVariables(), new ReadCurrentVersion(), new CheckingServices(),
             new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.CheckingRepository), upgrading = new FsmEnum(UpdaterModes.RepositoryPathForCerberus) },
-            new InitRepositoryPaths { RestartPath = no }, new CheckLicenceManager(), new LaunchBatch(), new DisableMute { Disable = no });
+            new InitRepositoryPaths { RestartPath = no }, new CheckInstallation(), new CheckLicenceManager(), new LaunchBatch(), new DisableMute { Disable = no });
         Pass(fsm, "Updater", UpdaterModes.UpdatingUpdater, yes, "Application", "Launch");
         Pass(fsm, "Application", UpdaterModes.UpdatingApplication, no, "Launch", "Launch");
         Chain(fsm, "Launch", null,
@@ -83,7 +83,7 @@ public static class Launcher
         FsmBool scratch = new FsmBool();
         Chain(fsm, p, p + ".Coherence",
             new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.CheckingRepository), upgrading = new FsmEnum(mode) },
-            new InitRepositoryPaths { RestartPath = restart }, new CheckInstallation(), new CheckRepositoryLastRevision());
+            new InitRepositoryPaths { RestartPath = restart }, new CheckRepositoryLastRevision());
         fsm.AddState(p + ".Coherence", new CheckRepositoryCoherence { IsNotCoherent = Event(p + ".Download"), coherent = scratch })
             .AddTransition(p + ".Download", p + ".Download.0").AddTransition("FINISHED", p + ".Revert.0");
         fsm.AddState(p + ".Download.0", new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.Downloading), upgrading = new FsmEnum(UpdaterModes.NoChange) })

@@ -154,7 +154,7 @@ public class StartAndLicenceTests
         string output = root.Run();
         foreach (string code in new[] { "GetHWIDLauncherWS: licence manager error 9.5302", "GetSerialNumberLauncherWS: licence manager error 9.5402", "CheckSimLauncherWS: licence manager error 9.5102", "Cerberus.isReady False" })
             Assert.Contains(code, output);
-        Assert.Contains("[FSM] Start.13", output);
+        Assert.Contains("[FSM] Start.14", output);
         Assert.Contains("does not allow to download", output);
         Assert.DoesNotContain("synchronization", output);
         Assert.DoesNotContain("App Launched", output);

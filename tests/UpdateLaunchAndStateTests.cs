@@ -17,7 +17,8 @@ public class UpdateLaunchAndStateTests
     {
         TestRoot root = new TestRoot(TestRoot.Set("Branch", "-1"));
         // The batch does what the real one does (new launcher files to the root, folder removed) and leaves a trace.
-        root.Commit("updater", "ScnUpdater/ScnUpdater.bat", "cp ScnUpdater/* . && rm -r ScnUpdater && echo started > bat_ran.txt\n", "ScnUpdater/SMKVersion.txt", "1.0\n");
+        root.Commit("updater", "ScnUpdater/ScnUpdater.bat", "cp ScnUpdater/* . && rm -r ScnUpdater && echo started > bat_ran.txt\n", "ScnUpdater/SMKVersion.txt", "1.0\n",
+            "Application/SMKVersion.txt", "1.0\n", "AssetBundles/SMKVersion.txt", "1", "AssetBundles/common/SMKVersion.txt", "1");
         string first = root.Run();
         Assert.Contains("[FSM] Updater.Install.6", first);
         Assert.Contains("ScnUpdater.bat launched", first);
@@ -29,8 +30,15 @@ public class UpdateLaunchAndStateTests
         string second = root.Run("-complete");
         Assert.Contains("[FSM] Updater.Done", second);
         Assert.DoesNotContain("[FSM] Updater.Download.0", second);
+        Assert.Contains("[FSM] Application.Install.5", second);
         Assert.Contains("[FSM] Launch.4", second);
         Assert.False(File.Exists(root.In("bat_ran.txt")));
+
+        // With no new commit the updater's working copy is kept, so it is not downloaded again.
+        string third = root.Run();
+        Assert.DoesNotContain("[FSM] Updater.Download.0", third);
+        Assert.DoesNotContain("ScnUpdater.bat launched", third);
+        Assert.Contains("[FSM] Launch.4", third);
     }
 
     [Fact]
