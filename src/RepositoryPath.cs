@@ -368,10 +368,10 @@ public class RepositoryPath{
 
 	/// <summary>
 	/// Decides whether this folder has to be installed, and sets `moving` and the manager's flag.
-	/// With a version file on both sides, it is skipped when the repository version text contains
-	/// the local one. With no repository version file, it is skipped when the .svn folder is not
-	/// newer than the installed folder. A forced installation always moves. If reading fails, for
-	/// example because the file is empty and [0] throws, the catch falls back to the date rule.
+	/// With a version file on both sides, it is skipped when their first lines are the same version
+	/// (equal once surrounding blanks are trimmed). With no repository version file, it is skipped
+	/// when the .svn folder is not newer than the installed folder. A forced installation always
+	/// moves. If reading fails, the catch falls back to the date rule.
 	/// </summary>
 	public virtual bool acceptMoveDirectory(){
 		try {
@@ -386,7 +386,7 @@ public class RepositoryPath{
 			    if (!string.IsNullOrEmpty(UpdaterStatus.Instance.SimulatorCurrentVersion)){
 			        console.Log("VersionCurrent: "+UpdaterStatus.Instance.SimulatorCurrentVersion);
 			    }
-			    if (versionRepo.Contains(versionLocal) && !Cerberus.ForcedInstallationRequired ()) {
+			    if (versionRepo.Trim() == versionLocal.Trim() && !Cerberus.ForcedInstallationRequired ()) {
 					console.LogWarning (">>>> SVN folder " + svnFolder + " is not going to be moved because " + absoluteExecutablePath () + " is already up to date.");
 					moving = false;
 					return false; 

@@ -43,7 +43,7 @@ public class RepositoryTests
     {
         TestRoot root = NewRoot();
         // svn lists more than a pipe's buffer holds while it checks these out.
-        Layout(root, "", "1.0.0", Enumerable.Range(0, 2000).SelectMany(i => new[] { "Application/f" + i + ".bin", "x" }).ToArray());
+        Layout(root, "", "1.0", Enumerable.Range(0, 2000).SelectMany(i => new[] { "Application/f" + i + ".bin", "x" }).ToArray());
         string first = root.Run();
         Assert.Contains("[FSM] Application.Install.5", first);
         Assert.Equal("sim", File.ReadAllText(root.In("Application/Simescar.exe")));
@@ -56,10 +56,11 @@ public class RepositoryTests
 
         string second = root.Run();
         Assert.Contains("[FSM] Application.Revert.2", second);
-        Assert.Contains("VersionCurrent: 1.0.0", second);
+        Assert.Contains("VersionCurrent: 1.0", second);
         Assert.DoesNotContain("[FSM] Application.Download.0", second);
         Assert.DoesNotContain("[FSM] Application.Install.0", second);
 
+        // A new version whose number contains the installed one is installed too.
         root.Commit("next", "Application/SMKVersion.txt", "1.0.1\n");
         Assert.Contains("[FSM] Application.Install.5", root.Run());
         Assert.Equal("1.0.1", Version(root));
