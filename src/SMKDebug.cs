@@ -153,15 +153,15 @@ public class SMKDebug
             tag2Str = userStr + " " + productStr+ " " + versionStr + " " + timeStr + " " + type + "] " + tittle;
 
             int fragment = 1;
+            int id = GetTraceID();
             for (int i = 0; i < message.Length; i += FRAGMENT_LENGTH)
             {
                 int fragSize = Mathf.Min(FRAGMENT_LENGTH, message.Length - i);
                 bool start = (i == 0);
                 bool end = (i + fragSize == message.Length);                
-                // The title holds the current traceID, and this code never advances it. A message
-                // that fits in one piece gets no ".n" suffix, while longer ones are numbered .1,
-                // .2 and so on.
-                titleStr = "[" + traceID + (start && end ? string.Empty : "." + (fragment++)) + " " + tag2Str; 
+                // Every piece of a message carries the message's own trace ID. A message that fits
+                // in one piece gets no ".n" suffix, while longer ones are numbered .1, .2 and so on.
+                titleStr = "[" + id + (start && end ? string.Empty : "." + (fragment++)) + " " + tag2Str; 
                 // 25000 characters give ranges 0-10000, 10000-20000 and 20000-25000, with "..."
                 // marking the joins.
                 messagesStr = start && end ? string.Empty : "[Characters " + i + " to " + (i + fragSize) + "]:\n";

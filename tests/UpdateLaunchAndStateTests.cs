@@ -135,6 +135,8 @@ public class UpdateLaunchAndStateTests
         string output = root.Run();
         Assert.Contains("Starting the launcher Ends.", output);
         Assert.Contains("The licence manager refused to check this simulator.", File.ReadAllText(root.In("Launcher_Data/remote_log.txt")));
+        // Records of different messages carry different trace IDs: the title starts with "[id" or "[id.piece".
+        Assert.True(File.ReadAllLines(root.In("Launcher_Data/remote_log.txt")).Select(record => record.Split('\t')[2].Split(' ', '.')[0]).Distinct().Count() > 1);
 
         string firstSvnLog = File.ReadAllText(root.In("SVN.log"));
         Assert.Contains("Arguments: info", firstSvnLog);
