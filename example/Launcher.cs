@@ -48,7 +48,8 @@ public static class Launcher
     /// <summary>
     /// The launcher FSM: start guards, configuration, checks (the installation once, against the paths of
     /// both repositories) and the licence manager, then one repository pass for the updater's own folder
-    /// and one for the simulator's (check, download, revert, install), then the launch. Every state goes to "Error" on ERROR.
+    /// and one for the simulator's (check, download, revert, install), then the launch. Every state goes to
+    /// "Error" on ERROR.
     /// </summary>
     public static Fsm BuildFsm(Fsm fsm)
     {
