@@ -60,13 +60,15 @@ public class TestRoot
 
     /// <summary>
     /// Drops the configuration, repository structure, progress and licence answer's repositories the
-    /// program caches in private statics, so the next use reads the current root.
+    /// program caches in private statics, so the next use reads the current root, and clears the
+    /// authorization error that a broken Application.xml leaves for the rest of the process.
     /// </summary>
     public static void DropCachedStatics()
     {
         foreach (Type type in new[] { typeof(UpdaterConfiguration), typeof(RepositoryStructure), typeof(CourierPercentageProgress) })
             type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(Cerberus).GetField("launcherWebServiceData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new LauncherWebServiceData());
+        Cerberus.SetuserAuthorizationError(false);
     }
 
     /// <summary>
