@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -44,7 +45,7 @@ public class FileManagerFacade
 		List<string> repositoryList = new List<string>();
 		foreach(string s in repositoryPaths)
 		{
-			repositoryList=AddIntermediateRepositoryPaths(s,baseDir);
+			repositoryList=repositoryList.Union(AddIntermediateRepositoryPaths(s,baseDir)).ToList();
 		}
 		return repositoryList;
 	}
@@ -139,7 +140,7 @@ public class FileManagerFacade
 	/// <returns><c>true</c>, if directory was moved, <c>false</c> otherwise.</returns>
 	/// <param name="sourcePath">Source path.</param>
 	/// <param name="targetPath">Target path.</param>
-	public bool MoveDirectory(string sourcePath, string targetPath, bool old = false)
+	public bool MoveDirectory(string sourcePath, string targetPath, bool old = false, bool retry = true)
 	{
 		if (!Directory.Exists(sourcePath))
 		{
@@ -171,11 +172,11 @@ public class FileManagerFacade
 					console.LogError("FileManager ERROR MoveDirectory: "+e+", "+e.StackTrace, false, null, false);
 					CRC.Eight26Error = e.ToString();
 					CRC.setText();
-					// A sharing violation on a ".tsn" file, or old=true, retries the same move.
+					// A sharing violation on a ".tsn" file, or old=true, retries the same move once.
 					// Any other failure copies the tree instead, and the source stays in place.
-					if (old || (e.ToString().ToLower().Contains("sharing violation") && e.ToString().ToLower().Contains(".tsn")))
+					if (retry && (old || (e.ToString().ToLower().Contains("sharing violation") && e.ToString().ToLower().Contains(".tsn"))))
 					{
-						return MoveDirectory(sourcePath,targetPath, false);
+						return MoveDirectory(sourcePath,targetPath, false, false);
 					}else{
 						return DirectoryCopy(sourcePath,targetPath, true);
 					}
@@ -194,11 +195,11 @@ public class FileManagerFacade
 				FileInfo[] files = dir.GetFiles();
 				foreach (FileInfo file in files)
 				{
-					if (!MoveFile(sourcePath+"/"+file.Name, targetPath+"/"+file.Name, old))
+					// A file that fails to move falls back to a copy. If that fails too, the move
+					// stops and the source stays in place.
+					if (!MoveFile(sourcePath+"/"+file.Name, targetPath+"/"+file.Name, old) && !copyFile(sourcePath+"/"+file.Name, targetPath+"/"+file.Name))
 					{
-						// The first file that fails to move falls back to a copy, and that result
-						// is returned at once. Later files and the source delete are skipped.
-						return copyFile(sourcePath+"/"+file.Name, targetPath+"/"+file.Name);
+						return false;
 					}
 				}	
 				try
@@ -241,17 +242,21 @@ public class FileManagerFacade
 			}catch(Exception e)
 			{
 				console.LogError("FileManager ERROR MoveFile: "+e+", "+e.StackTrace, false, null, false);
-				// In these cases the failure is reported as success and the source file is left
-				// untouched.
+				// In these cases the source file is left untouched. A locked ".tsn" file counts as
+				// moved; with old=true the failure is reported.
 				if (old || (e.ToString().ToLower().Contains("sharing violation") && e.ToString().ToLower().Contains(".tsn")))
 				{
 					//we do nothing
-					return true;
+					return !old;
 				}else{
 					bool ok = copyFile(sourcePath, targetPath);
 					try
 					{
-						fi.Delete();
+						// The source is deleted only once it has been copied.
+						if (ok)
+						{
+							fi.Delete();
+						}
 					}catch(Exception ex){
 						console.LogError("FileManager ERROR MoveFile exeption deleting old file: "+ex+", "+ex.StackTrace, false, null, false);
 					}
@@ -363,7 +368,7 @@ public class FileManagerFacade
 		Directory.SetLastWriteTime(targetdir, t2);
 	}
 	
-	public void createFile(string path, string name, string content="")
+	public bool createFile(string path, string name, string content="")
 	{
 		try
 		{
@@ -377,9 +382,11 @@ public class FileManagerFacade
 			FileStream fs = File.Create(path+"\\"+name);
 			fs.Close();
 			File.WriteAllText(path+"\\"+name, content);
+			return true;
 		}catch(Exception e)
 		{
 			console.LogError("FileManager ERROR createFile: "+e, false, null, false);
+			return false;
 		}
 	}
 	
@@ -623,7 +630,10 @@ public class FileManagerFacade
 				foreach (DirectoryInfo subdir in dirs)
 				{
 					string temppath = Path.Combine(destDirName, subdir.Name);
-					DirectoryCopy(subdir.FullName, temppath, copySubDirs);
+					if (!DirectoryCopy(subdir.FullName, temppath, copySubDirs))
+					{
+						return false;
+					}
 				}
 			}
 		}catch(SystemException e){
@@ -699,8 +709,7 @@ public class FileManagerFacade
 				console.LogError("Filemanager: ERROR creating CheckSumFile: Path "+pathtobechecked+" does not exist.", false, null, false);
 				return false;
 			}
-			createFile(path, "CheckSumTempFile", GetDirectoryCheckSum(pathtobechecked));
-			return true;
+			return createFile(path, "CheckSumTempFile", GetDirectoryCheckSum(pathtobechecked));
 			
 		}catch(SystemException e){
 			console.LogError("Filemanager: ERROR creating CheckSumFile: "+e+", "+e.StackTrace, false, null, false);
@@ -770,9 +779,8 @@ public class FileManagerFacade
 	public string GetChecksum(FileInfo fileinfo)
 	{
 		string reval = string.Empty;
-		// This FileMode-only overload opens with read/write access and no sharing. It fails on
-		// read-only files or files held open elsewhere.
-		using (FileStream fs = fileinfo.Open(System.IO.FileMode.Open))
+		// Opened for reading only, so read-only files and files other readers hold open are summed too.
+		using (FileStream fs = fileinfo.OpenRead())
 		{
 			fs.Position = 0;
 			SHA256Managed manager = new SHA256Managed();

@@ -6,7 +6,8 @@ using Xunit;
 
 /// <summary>
 /// Jobs 5-8 of issue 10 through Launcher.exe runs with Branch -1 (download and update without the
-/// licence manager): repository check, download, revert to temp, install.
+/// licence manager): repository check, download, revert to temp, install; and, in process, the file
+/// moves and checksums they rest on.
 /// </summary>
 public class RepositoryTests
 {
@@ -133,6 +134,32 @@ public class RepositoryTests
     static string Hex(byte[] bytes)
     {
         return string.Concat(bytes.Select(b => b.ToString("X2")));
+    }
+
+    [Fact]
+    public void FailedMovesAndCopiesKeepTheSourceAndChecksumsReadFilesHeldOpen()
+    {
+        new TestRoot().Enter();
+        FileManagerFacade files = FileManagerFacade.Instance;
+        File.WriteAllText("a.txt", "a");
+        Assert.False(files.MoveFile("a.txt", "missing/a.txt"));
+        Assert.True(File.Exists("a.txt"));
+
+        // Old's copy of a file is held open, and copy has a file where the installed copy has a folder.
+        Directory.CreateDirectory("installed");
+        Directory.CreateDirectory("old");
+        File.WriteAllText("installed/user.cfg", "mine");
+        File.WriteAllText("old/user.cfg", "");
+        using (new FileStream("old/user.cfg", FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.False(files.MoveDirectory("installed", "old", true));
+        Assert.Equal("mine", File.ReadAllText("installed/user.cfg"));
+        Directory.CreateDirectory("installed/sub");
+        Directory.CreateDirectory("copy");
+        File.WriteAllText("copy/sub", "");
+        Assert.False(files.DirectoryCopy("installed", "copy", true));
+
+        using (new FileStream("installed/user.cfg", FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.True(files.compareCheckSum(Hex(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("mine"))), "installed"));
     }
 
     [Fact]
