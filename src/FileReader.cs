@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.IO;
+using System.Globalization;
 
 public class FileReader {
 
@@ -334,6 +335,15 @@ public class FileReader {
         catch (FileNotFoundException) {
             SMKDebug.LogError("File not found: " + fileName);
             dictionary = null;
+            error = FILE_NOT_FOUND_ERROR;
+            fileWithError = fileName;
+            return false;
+        }
+        catch (Exception e) {
+            SMKDebug.LogError("File error: " + fileName + " -> " + e.ToString());
+            dictionary = null;
+            error = ERROR;
+            fileWithError = fileName;
             return false;
         }
         return true;
@@ -357,14 +367,18 @@ public class FileReader {
                 {
                     keyValue[0] = keyValue[0].TrimEnd(' ').TrimStart(' ');
                     keyValue[1] = keyValue[1].TrimEnd(' ').TrimStart(' ');
-                    float floatValue;
-                    if (float.TryParse(keyValue[1], out floatValue))
+                    if (!dictionary.ContainsKey(keyValue[0]))
                     {
-                        dictionary.Add(keyValue[0], floatValue);
-                    }
-                    else
-                    {
-                        dictionary.Add(keyValue[0], 0);
+                        // The file's numbers use a dot whatever the machine's culture.
+                        float floatValue;
+                        if (float.TryParse(keyValue[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue))
+                        {
+                            dictionary.Add(keyValue[0], floatValue);
+                        }
+                        else
+                        {
+                            dictionary.Add(keyValue[0], 0);
+                        }
                     }
                 }
             }

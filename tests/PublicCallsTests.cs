@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -151,6 +152,23 @@ public class PublicCallsTests
         Assert.Equal(missing, FileReader.FileWithError);
         Assert.False(FileReader.ParseFileAsStringStringDictionary(texts, out strings, true));
         Assert.Equal(texts, FileReader.FileWithError);
+
+        // Numbers are read with a dot on a machine whose culture writes a comma.
+        File.WriteAllText(texts, "f = 1.5\nf = 2\n");
+        Dictionary<string, float> numbers;
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("es-ES");
+        try
+        {
+            Assert.True(FileReader.ParseFileAsStringFloatDictionary(texts, out numbers));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(new Dictionary<string, float> { { "f", 1.5f } }, numbers);
+        Assert.False(FileReader.ParseFileAsStringFloatDictionary(missing + "/f.txt", out numbers));
+        Assert.Equal(missing + "/f.txt", FileReader.FileWithError);
     }
 
     [Fact]
