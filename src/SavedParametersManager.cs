@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Xml;
 using System.Linq;
+using System.Security;
 
 using UnityEngine;
 
@@ -20,6 +21,32 @@ public class SavedParametersManager
 	public static void SaveParameters(string tag, Dictionary<string, string> parameters)
 	{
 		Dictionary<string, string> new_parameters = new Dictionary<string, string>();
+		string savedFile = "JALTALORConfiguration/SavedData/SavedParameters.xml";
+
+		// The entries saved under other tags are written back with this tag's. A file that cannot
+		// be read is rewritten with what was read of it.
+		try
+		{
+			if(File.Exists(savedFile))
+			{
+				XmlDocument doc = new XmlDocument();
+				doc.XmlResolver = null;
+				doc.Load(savedFile);
+
+				foreach(XmlNode node in doc.SelectNodes("parameters/parameter"))
+				{
+					string name = node.Attributes["name"].Value;
+
+					if(!name.ToLower().StartsWith(tag.ToLower() + "_"))
+					{
+						new_parameters[name] = node.Attributes["value"] != null ? node.Attributes["value"].Value : node.InnerText;
+					}
+				}
+			}
+		}
+		catch(Exception)
+		{
+		}
 
 		foreach(string mKey in parameters.Keys)
 		{
@@ -27,7 +54,7 @@ public class SavedParametersManager
 			new_parameters[tag + "_" + mKey] = parameters[mKey];
 		}
 
-		// The file is rewritten as a whole, so entries not passed in this call are gone
+		// The file is rewritten as a whole, so this tag's entries not passed in this call are gone
 		// afterwards.
 		SaveParameters(new_parameters);
 	}
@@ -76,9 +103,9 @@ public class SavedParametersManager
 			
 			foreach(string mKey in parameters.Keys)
 			{
-				// The value is written as element text. ReadFileParameters returns its InnerXml
-				// when there is no "value" attribute.
-				outifle.WriteLine("<parameter name=\"" + mKey + "\">" + parameters[mKey] + "</parameter>");
+				// The value is written as escaped element text. ReadFileParameters returns that
+				// text when there is no "value" attribute.
+				outifle.WriteLine("<parameter name=\"" + SecurityElement.Escape(mKey) + "\">" + SecurityElement.Escape(parameters[mKey]) + "</parameter>");
 			}
 			
 			outifle.WriteLine("</parameters>");
@@ -120,7 +147,7 @@ public class SavedParametersManager
 			
 			foreach(string mKey in parameters.Keys)
 			{
-				outifle.WriteLine("<parameter name=\"" + mKey + "\">" + parameters[mKey] + "</parameter>");
+				outifle.WriteLine("<parameter name=\"" + SecurityElement.Escape(mKey) + "\">" + SecurityElement.Escape(parameters[mKey]) + "</parameter>");
 			}
 			
 			outifle.WriteLine("</parameters>");
@@ -283,11 +310,11 @@ public class SavedParametersManager
 		}
 		else if ( iExistsEnvironmentValue && iExistsFileValue && iExistsAvailableEnvironmentValue && !iIsEnvironmentAvailable )
 		{
-			FinalValue = environmentValue;
+			FinalValue = fileValue;
 		}
 		else if ( iExistsEnvironmentValue && iExistsFileValue && iExistsAvailableEnvironmentValue && iIsEnvironmentAvailable )
 		{
-			FinalValue = fileValue;
+			FinalValue = environmentValue;
 		}
 
 		// Empty when neither the environment nor the file has a value.
@@ -377,7 +404,7 @@ public class SavedParametersManager
 				} 
 				else 
 				{
-					textreturn = node.InnerXml;
+					textreturn = node.InnerText;
 				}
 				
 				if(!String.IsNullOrEmpty(textreturn))

@@ -67,18 +67,21 @@ public class PublicCallsTests
         Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
         try
         {
+            // Saving one tag keeps the others'.
+            SavedParametersManager.SaveParameters("Webcam", new Dictionary<string, string> { { "Width", "720" } });
             SavedParametersManager.SaveParameters("Configuration", new Dictionary<string, string> {
                 { "Country", "es" }, { "Language", "es" }, { "Subtitles", "es" }, { "Languages", "en, es" }, { "Empty", "" } });
             Assert.Equal(new[] { "Country", "Language", "Subtitles", "Languages" }.Select(k => "Configuration_" + k), SavedParametersManager.ReadFileParameters("configuration").Keys);
-            Assert.Empty(SavedParametersManager.ReadFileParameters("Webcam"));
+            Assert.Equal(new[] { "720" }, SavedParametersManager.ReadFileParameters("Webcam").Values);
 
-            foreach (string[] pref in new[] { new[] { "Language", "fr" }, new[] { "Subtitles", "EN" }, new[] { "Sound", "low" } })
+            // A PlayerPrefs value wins where the file's list or the PlayerPrefs' own list allows it.
+            foreach (string[] pref in new[] { new[] { "Language", "fr" }, new[] { "Subtitles", "EN" }, new[] { "Sound", "low" }, new[] { "Menu", "off" }, new[] { "Menus", "off, on" } })
                 SavedParametersManager.WriteEnvironmentParameter("Configuration", "Configuration_" + pref[0], pref[1]);
             Dictionary<string, string> values = new Dictionary<string, string> {
-                { "Configuration_Menu", "on" }, { "Configuration_Sound", "" }, { "Configuration_Language", "en" }, { "Configuration_Subtitles", "en" } };
+                { "Configuration_Menu", "on" }, { "Configuration_Menus", "" }, { "Configuration_Sound", "" }, { "Configuration_Language", "en" }, { "Configuration_Subtitles", "en" } };
             SavedParametersManager.LoadParameters(ref values, "Configuration", new Dictionary<string, string> {
-                { "Configuration_Language", "Configuration_Languages" }, { "Configuration_Subtitles", "Configuration_Languages" } });
-            Assert.Equal(new[] { "on", "low", "es", "EN", "es" }, new[] { "Menu", "Sound", "Language", "Subtitles", "Country" }.Select(k => values["Configuration_" + k]));
+                { "Configuration_Language", "Configuration_Languages" }, { "Configuration_Subtitles", "Configuration_Languages" }, { "Configuration_Menu", "Configuration_Menus" } });
+            Assert.Equal(new[] { "off", "low", "es", "EN", "es" }, new[] { "Menu", "Sound", "Language", "Subtitles", "Country" }.Select(k => values["Configuration_" + k]));
 
             // Written by hand: the first of a repeated name counts, and the rest is still read.
             File.WriteAllText("JALTALORConfiguration/SavedData/SavedParameters.xml", "<parameters><parameter name='Configuration_Country' value='pt'/>"
