@@ -49,10 +49,11 @@ public class ProcessKiller
             // ProcessToBeKilled array of Process items.
             if (Application.isEditor)
             {
-                FileStream fileStream = new FileStream(path, FileMode.Open);
-                XmlSerializer serializer = new XmlSerializer(typeof(ProcessKiller));
-                outKiller = (ProcessKiller)serializer.Deserialize(XmlReader.Create(fileStream, settings));
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(path, FileMode.Open))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(ProcessKiller));
+                    outKiller = (ProcessKiller)serializer.Deserialize(XmlReader.Create(fileStream, settings));
+                }
             }
             else
             {

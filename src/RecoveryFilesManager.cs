@@ -58,10 +58,11 @@ public class RecoveryFilesManager
 			// string first.
 			if(Application.isEditor)
 			{
-				FileStream fs = new FileStream(path, FileMode.Open);
-				XmlSerializer serializer = new XmlSerializer(typeof(RecoveryFilesManager));
-				readedManager =  (RecoveryFilesManager) serializer.Deserialize(fs);
-				fs.Close();
+				using (FileStream fs = new FileStream(path, FileMode.Open))
+				{
+					XmlSerializer serializer = new XmlSerializer(typeof(RecoveryFilesManager));
+					readedManager =  (RecoveryFilesManager) serializer.Deserialize(fs);
+				}
 			}
 			else
 			{	
@@ -129,9 +130,8 @@ public class RecoveryFilesManager
 
 				if(mNewDirectory.Contains(cmpRelPath))
 				{
-					// Every occurrence of the normalised relative path is removed, not only a
-					// leading one.
-					mDirectories.Add(mNewDirectory.Replace(cmpRelPath, string.Empty));
+					// Only the first occurrence of the normalised relative path is removed.
+					mDirectories.Add(mNewDirectory.Remove(mNewDirectory.IndexOf(cmpRelPath, StringComparison.Ordinal), cmpRelPath.Length));
 				}
 			}
 		}

@@ -326,11 +326,12 @@ public class SimulatorConfiguration
 		}
 		else
 		{
-			FileStream fs = new FileStream(exerciseTemplatePath.Replace("/", "\\"), FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read);
-			exerciseXmls[index] = new XmlDocument();
-			exerciseXmls[index].XmlResolver = null;
-			exerciseXmls[index].Load(fs);
-			fs.Close();
+			using (FileStream fs = new FileStream(exerciseTemplatePath.Replace("/", "\\"), FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read))
+			{
+				exerciseXmls[index] = new XmlDocument();
+				exerciseXmls[index].XmlResolver = null;
+				exerciseXmls[index].Load(fs);
+			}
 		}
 	}
 

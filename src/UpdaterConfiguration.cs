@@ -1030,12 +1030,11 @@ public class UpdaterConfiguration
             if (UnityEngine.Application.isEditor)
             {
 
-                // If Deserialize throws, this stream is not closed, and the file can stay locked
-                // until the stream is collected.
-                FileStream file = new FileStream(path, FileMode.Open);
-                XmlSerializer serializer = new XmlSerializer(typeof(UpdaterConfiguration));
-                configuration = (UpdaterConfiguration)serializer.Deserialize(file);
-                file.Close();
+                using (FileStream file = new FileStream(path, FileMode.Open))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(UpdaterConfiguration));
+                    configuration = (UpdaterConfiguration)serializer.Deserialize(file);
+                }
             }
             else
             {
@@ -1074,9 +1073,18 @@ public class UpdaterConfiguration
 
         XmlSerializer serializer = new XmlSerializer(typeof(UpdaterConfiguration));
         TextWriter writer = new StreamWriter(path);
-        // Serializing calls the getters, so the values currently held in SimFleetConfiguration are
-        // written in place of the fields' own values and are kept in the file from then on.
-        serializer.Serialize(writer, this);
+        // Serializing calls the getters, so the fleet values are set aside while it runs and the
+        // fields' own values are written.
+        Dictionary<string, string> simFleetConfiguration = SimFleetConfiguration;
+        SimFleetConfiguration = null;
+        try
+        {
+            serializer.Serialize(writer, this);
+        }
+        finally
+        {
+            SimFleetConfiguration = simFleetConfiguration;
+        }
         writer.Close();
 
         if (!UnityEngine.Application.isEditor)
