@@ -29,7 +29,7 @@ public class LocalizationHandler
     }
     public void RemoveAllLanguageTexts()
     {
-        RemoveLanguageTexts(dictionaryNames);
+        RemoveLanguageTexts(new List<string>(dictionaryNames));
     }
     public void RemoveLanguageTexts(List<string> dictionaryNames)
     {

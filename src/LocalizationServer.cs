@@ -109,8 +109,10 @@ public class LocalizationServer : CLocalizationServer
         }
 
         m_IsReady = true;
-        // Calling the base Awake here registers the singleton once texts are loaded.
-        base.Awake();
+        // Calling the base Awake here registers the singleton once texts are loaded, the first time
+        // only: on a reload it would take this server for a second one and destroy it.
+        if (GetSingleton() != this)
+            base.Awake();
     }
 
     //Obtener las claves reemplazadas en el actual idioma

@@ -114,6 +114,12 @@ public class PublicCallsTests
         Assert.Equal("Extra", CLocalizationServer.GetDictionaryOfKey("t4_chain"));
         CLocalizationServer.UnloadLanguageFiles(new List<string> { "Extra" });
         Assert.Equal("{Name}, you have {count}", CLocalizationServer.Get("t4_alias"));
+
+        // Another language replaces the texts of the first.
+        File.WriteAllText(root.In("Launcher_Data/configuration/localization/fr_Lang.txt"), "t4_hello = Bonjour\n");
+        UpdaterConfiguration.Instance.Language = "fr";
+        Assert.Equal("Bonjour", CLocalizationServer.Get("t4_hello"));
+        Assert.Equal("t4_chain", CLocalizationServer.Get("t4_chain"));
     }
 
     [Fact]
