@@ -102,13 +102,13 @@ public static class MetaServer
         }
 
         System.Object currentReference;
-        // Only the currently registered reference is removed, yet observers get "not ready" either
-        // way.
+        // Only the currently registered reference is removed, and only then are observers told it
+        // is no longer ready.
         if (m_ServerDictionary.ContainsKey(type) && m_ServerDictionary.TryGetValue(type, out currentReference) && currentReference == reference)
         {
             m_ServerDictionary.Remove(type);
+            metaNotify(type, false);
         }
-        metaNotify(type, false);
     }
 
     public static void CleanObservers()
@@ -127,11 +127,11 @@ public static class MetaServer
                     }
                 }
 
-                // Indices were collected in ascending order, and Remove drops the first null each
-                // time, so every null is removed.
+                // Indices were collected in ascending order, so each one is shifted down by the
+                // entries already removed before it.
                 for (int i = 0; i < erroneousIndices.Count; i++)
                 {
-                    observers.Remove(observers[erroneousIndices[i]]);
+                    observers.RemoveAt(erroneousIndices[i] - i);
                 }
             }
         }

@@ -212,6 +212,8 @@ public class PublicCallsTests
         MetaServer.AddServer(typeof(Server), server);
         MetaServer.AddMetaObserver(typeof(Server), late);
         Assert.Equal(new[] { "Server True PublicCallsTests+ServerImpl" }, late.Seen);
+        // Another reference of the type leaves the registered server ready.
+        MetaServer.RemoveServer(typeof(Server), new ServerImpl());
         MetaServer.RemoveServer(typeof(Server), server);
         Assert.Equal(new[] { "Server True PublicCallsTests+ServerImpl", "Server False " }, early.Seen);
 
