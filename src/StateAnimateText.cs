@@ -97,6 +97,7 @@ public class StateAnimateText : MonoSingleton<StateAnimateText>
 	/// </summary>
 	public IEnumerator ChangeText(string stateText)
 	{
+		ChangingText = true;
 		gui_text.transform.position = new Vector3(position.x, position.y, position.z);
 		string text = stateText;
 		
@@ -128,8 +129,8 @@ public class StateAnimateText : MonoSingleton<StateAnimateText>
 			gui_text.text = front + "█";
 			yield return null;
 		}
-		// Resumes the cursor blink in Update. UpdaterStateText is not changed here, so the next
-		// blink redraws the previous state text.
+		// Keeps the typed text as the state text and resumes the cursor blink in Update.
+		UpdaterStateText = front;
 		ChangingText = false;
 	}	
 

@@ -93,6 +93,13 @@ public class UpdateLaunchAndStateTests
         Assert.Contains("Starting the launcher Ends.", log);
         Assert.StartsWith("Version: 2.5.1\n", UpdaterStatus.Instance.VersionLabel.text);
 
+        // The typed state text is not redrawn by the cursor's blink while it is typed, nor after.
+        StateAnimateText stateText = StateAnimateText.Instance;
+        stateText.StartCoroutine(stateText.ChangeText("Downloading"));
+        Assert.True(PlayerLoop.Run(() => stateText.gui_text.text == "Downloading...█", 5));
+        PlayerLoop.Run(null, 1);
+        Assert.StartsWith("Downloading...", stateText.gui_text.text);
+
         CourierPercentageProgress.Instance.SetText(42.5f, "Downloading");
         Assert.Equal(42.5f, PercentageProgressBar.Instance.current_percentage);
 
