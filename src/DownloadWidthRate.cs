@@ -37,8 +37,9 @@ public class DownloadWidthRate : MonoSingleton<DownloadWidthRate>
 	/// </summary>
 	public IEnumerator Rate()
 	{
-		// With no GUIText, the coroutine ends at once and never updates DownloadSpeed.
-		if (guitext != null) 
+		// With no GUIText or no wired network card, the coroutine ends at once and never updates
+		// DownloadSpeed.
+		if (guitext != null && NI != null) 
 		{
 			guitext.enabled = true;
 			//Infinite loop, base case will be boolean controled
