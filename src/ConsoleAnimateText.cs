@@ -135,7 +135,7 @@ public class ConsoleAnimateText: MonoSingleton<ConsoleAnimateText>
             string mns = message;
             if (!string.IsNullOrEmpty(message))
             {
-                printmns(mns, Colors.White, bold, italic);
+                printmns(mns, string.IsNullOrEmpty(color) ? Colors.White : color, bold, italic);
 
                 MessageList.Add(mns);
                 

@@ -352,9 +352,8 @@ public class ConsoleRepositoryConfiguration : MonoSingleton<ConsoleRepositoryCon
 		consoleText += "Branch: " + _branch + "\n";
 		consoleText = consoleText + "Simulator -> Revision: " + _simulatorRevision + "\tURL: " + _simulatorURL + "\n";
 		consoleText = consoleText + "Updater -> Revision: " + _UpdaterRevision + "\tURL: " + _updaterURL + "\n";
-		// PadRight pads only up to 30 characters in total, so once the text is longer it adds no
-		// dashes.
-		consoleText = consoleText.PadRight(30, '-') + "\n";
+		// Each section ends with a separator line of 30 dashes.
+		consoleText = consoleText + new string('-', 30) + "\n";
 		consoleText = consoleText + "Download: " + _Download + "   ";
 		consoleText = consoleText + "Update: " + _Update + "   ";
 		consoleText = consoleText + "Active: " + _Active + "   ";
@@ -362,19 +361,19 @@ public class ConsoleRepositoryConfiguration : MonoSingleton<ConsoleRepositoryCon
 		consoleText = consoleText + "Force Installation by KeyBoard: " + _ForceInstallationByKeyBoard + "   ";
 		consoleText = consoleText + "Requires User Authorization: " + _RequiresUserAuthorization + "   ";
 		consoleText = consoleText + "Close: " + _Close + "   \n";
-		consoleText = consoleText.PadRight(30, '-') + "\n";
+		consoleText = consoleText + new string('-', 30) + "\n";
 		consoleText = consoleText + "Required Version: " + _RequiredVersion + "   \n";
 		consoleText = consoleText + "Authentication Type: " + _AuthenticationType + "   \n";
 		consoleText = consoleText + "Enable Webservices: " + _EnableWebservices + "   \n";
 		consoleText = consoleText + "SoftwareType: " + _SoftwareType + "   \n";
-		consoleText = consoleText.PadRight(30, '-') + "\n";
+		consoleText = consoleText + new string('-', 30) + "\n";
 
 		//Config
 		consoleText = consoleText + "Exist Config.xml: " + _ExistConfig.ToString() + "\n";
 		consoleText = consoleText + "Config.xml Parsed: " + _ConfigParsed.ToString() + "\n";
 		if (!string.IsNullOrEmpty(_826Error))
 			consoleText = consoleText + "Error 8.26: " + _826Error + "\n";
-		consoleText = consoleText.PadRight(30, '-') + "\n";
+		consoleText = consoleText + new string('-', 30) + "\n";
 
 		// Each array must be non-null; printArray reads its Length.
 		consoleText = consoleText + "AvailableLanguages: " + printArray(_availableLanguages) + "\n";
@@ -383,8 +382,8 @@ public class ConsoleRepositoryConfiguration : MonoSingleton<ConsoleRepositoryCon
 		consoleText = consoleText + "AvailableExercises: " + printArray(_availableExercises) + "\n";
 		consoleText = consoleText + "AvailableScenarios: " + printArray(_availableScenarios) + "\n";
 		consoleText = consoleText + "AvailableVehicles: " + printArray(_availableVehicles) + "\n";
-		consoleText = consoleText.PadRight(30, '-') + "\n";
-		consoleText = consoleText.PadRight(30, '-') + "\n";
+		consoleText = consoleText + new string('-', 30) + "\n";
+		consoleText = consoleText + new string('-', 30) + "\n";
 	}
 
 	/// <summary>
@@ -433,7 +432,7 @@ public class ConsoleRepositoryConfiguration : MonoSingleton<ConsoleRepositoryCon
 			//A Little Box Description to ScrollView
 			GUI.Box(new Rect(0, 0, consoleRect.width, Mathf.Round(consoleStyle.CalcHeight(content, consoleRect.width))), ConsoleTitle);
 
-			GUI.TextArea(new Rect(0, 0, consoleRect.width, consoleRect.height), consoleText + FailureRepo, this.consoleStyle);
+			GUI.TextArea(new Rect(0, 0, consoleRect.width, Mathf.Round(consoleStyle.CalcHeight(content, consoleRect.width))), consoleText + FailureRepo, this.consoleStyle);
 
 			GUI.EndScrollView();
 		}
