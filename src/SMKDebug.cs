@@ -64,8 +64,8 @@ public class SMKDebug
         {
             StackTrace stackTraceI = new StackTrace(true);
             stackTrace = "\nStackTrace:";
-            // Starts at frame 3 to skip this method and the logging wrappers above it.
-            for (int frame = 3; frame < stackTraceI.FrameCount; frame++)
+            // Starts at frame 2 to skip this method and the public logging method that called it.
+            for (int frame = 2; frame < stackTraceI.FrameCount; frame++)
             {
                 StackFrame sf = stackTraceI.GetFrame(frame);
                 stackTrace += "\n     -" + sf.GetFileLineNumber() + ":" + sf.GetFileName() + "." + sf.GetMethod();
