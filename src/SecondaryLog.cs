@@ -15,6 +15,8 @@ public class SecondaryLog : MonoBehaviour
     /// </summary>
     static int m_MaxListLength = 100;
     static List<string> lines = new List<string>();
+    // Guards lines and debugStr, which the threaded callback changes from other threads.
+    static readonly object m_Lock = new object();
 
     public static List<string> Entries { get { return lines; } }
 
@@ -56,30 +58,34 @@ public class SecondaryLog : MonoBehaviour
     {
         Application.logMessageReceivedThreaded -= Write;
         // Overwrites the file on every quit.
-        File.WriteAllLines(FileNames.GetApplicationPath() + "Data/SMKLog.txt", lines.ToArray());
+        lock (m_Lock)
+            File.WriteAllLines(FileNames.GetApplicationPath() + "Data/SMKLog.txt", lines.ToArray());
     }
 
     void Write(string logEntry, string stackTrace, LogType type)
     {
-        // Print to the GUI
-        if (printLogInScreen)
+        lock (m_Lock)
         {
-            debugStr += "\n" + type + ":" + logEntry;
-            if (type == LogType.Exception)
-                debugStr += "\n\t" + stackTrace;
-            // Keeps the newest 2000 characters shown on screen.
-            if (debugStr.Length > MAX_DEBUG_STR_LENGTH)
-                debugStr = debugStr.Substring(debugStr.Length - MAX_DEBUG_STR_LENGTH);
+            // Print to the GUI
+            if (printLogInScreen)
+            {
+                debugStr += "\n" + type + ":" + logEntry;
+                if (type == LogType.Exception)
+                    debugStr += "\n\t" + stackTrace;
+                // Keeps the newest 2000 characters shown on screen.
+                if (debugStr.Length > MAX_DEBUG_STR_LENGTH)
+                    debugStr = debugStr.Substring(debugStr.Length - MAX_DEBUG_STR_LENGTH);
+            }
+            string timeStr = "[" +
+                                DateTime.Now.ToString(CultureInfo.GetCultureInfo("es-ES")) +
+                            "]" ;
+            string typeStr = "[" +
+                                type.ToString() +
+                            "]";
+            lines.Add(timeStr + typeStr + logEntry);
+            while (lines.Count > m_MaxListLength)
+                lines.RemoveAt(0);
         }
-        string timeStr = "[" +
-                            DateTime.Now.ToString(CultureInfo.GetCultureInfo("es-ES")) +
-                        "]" ;
-        string typeStr = "[" +
-                            type.ToString() +
-                        "]";
-        lines.Add(timeStr + typeStr + logEntry);
-        while (lines.Count > m_MaxListLength)
-            lines.RemoveAt(0);
     }
 
     void OnGUI()
