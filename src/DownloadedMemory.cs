@@ -82,13 +82,14 @@ public class DownloadedMemory : MonoSingleton<DownloadedMemory>
 	
 	public void ShowDownloadedMemory(bool show)
 	{
+		// Stops any earlier loop, so two loops never update the text at the same time.
+		StopAllCoroutines();
 		if (!Cerberus.MutedExecution())
         {
             ShowDownloaded = show;
 			if (show)
 			{
-				// Started by name, and a second true starts a second copy while the first is still
-				// running.
+				// Started by name; any earlier copy was stopped above.
 				StartCoroutine("CheckBytesDownloaded");
 			} 
 			else 
