@@ -26,8 +26,11 @@ public static class ObjectUtil
         {
             return ((Material)obj) == null;
         }
-        // Other Unity object types, such as ScriptableObject or Texture, reach this plain
-        // comparison.
+        else if (obj is UnityEngine.Object)
+        {
+            return ((UnityEngine.Object)obj) == null;
+        }
+        // Only objects that are not Unity objects reach this plain comparison.
         return obj == null;
     }
 
