@@ -81,7 +81,7 @@ public class LocalizationServer : CLocalizationServer
                 Init();
             }
         }
-        catch { }
+        catch (Exception e) { SMKDebug.LogException(e); }
 
     }
     override public void Init()
