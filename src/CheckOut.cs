@@ -31,19 +31,19 @@ public class CheckOut : SVN
 		{
 			if(!string.IsNullOrEmpty(_depth))
 				return "checkout --username " + SVNArgument.Quote(_username) + " --password " + SVNArgument.Quote(_password) + 
-					" --non-interactive --no-auth-cache " + "--depth "+SVNArgument.Quote(_depth)+" " + SVNArgument.Quote(url) + " \"" + _directory + "\"";
+					" --non-interactive --no-auth-cache " + "--depth "+SVNArgument.Quote(_depth)+" " + SVNArgument.Quote(url) + " " + SVNArgument.Quote(_directory);
 			else
 				return "checkout --username " + SVNArgument.Quote(_username) + " --password " + SVNArgument.Quote(_password) + 
-					" --non-interactive --no-auth-cache " + SVNArgument.Quote(url) + " \"" + _directory + "\"";
+					" --non-interactive --no-auth-cache " + SVNArgument.Quote(url) + " " + SVNArgument.Quote(_directory);
 		}
 		else
 		{
 			if(!string.IsNullOrEmpty(_depth))
 				return "checkout --username " + SVNArgument.Quote(_username) + " --password " + SVNArgument.Quote(_password) + 
-					" --revision "+_rev+" --non-interactive --no-auth-cache --depth " + SVNArgument.Quote(_depth) + " " + SVNArgument.Quote(url) + " \"" + _directory + "\"";
+					" --revision "+_rev+" --non-interactive --no-auth-cache --depth " + SVNArgument.Quote(_depth) + " " + SVNArgument.Quote(url) + " " + SVNArgument.Quote(_directory);
 			else 
 				return "checkout --username " + SVNArgument.Quote(_username) + " --password " + SVNArgument.Quote(_password) + 
-					" --revision "+_rev+" --non-interactive --no-auth-cache " + SVNArgument.Quote(url) + " \"" + _directory + "\"";
+					" --revision "+_rev+" --non-interactive --no-auth-cache " + SVNArgument.Quote(url) + " " + SVNArgument.Quote(_directory);
 		}
 	}
 }

@@ -11,6 +11,6 @@ public class CleanUp : SVN
 	protected override string SVNAction ()
 	{
 		// Cleanup runs on the local working copy, so no credentials are passed.
-		return "cleanup \"" + _directory + "\"";
+		return "cleanup " + SVNArgument.Quote(_directory);
 	}
 }

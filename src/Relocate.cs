@@ -12,6 +12,6 @@ public class Relocate : SVN
 		// The URL given is the new repository root the working copy is moved to.
 		return "relocate  --username " + SVNArgument.Quote(_username) + " --password " + SVNArgument.Quote(_password) + 
 			" --non-interactive --no-auth-cache " + 
-				SVNArgument.Quote(_URL) + " \"" + _directory + "\"";
+				SVNArgument.Quote(_URL) + " " + SVNArgument.Quote(_directory);
 	}
 }

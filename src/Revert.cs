@@ -14,6 +14,6 @@ public class Revert : SVN
 		// Depth is always passed, so callers must supply a valid value; an empty one gives --depth
 		// "".
 		return "revert --username " + SVNArgument.Quote(_username) + " --password " + SVNArgument.Quote(_password) + 
-			" --non-interactive --no-auth-cache "+ "--depth "+SVNArgument.Quote(_depth) + " \"" + _directory + "\"";
+			" --non-interactive --no-auth-cache "+ "--depth "+SVNArgument.Quote(_depth) + " " + SVNArgument.Quote(_directory);
 	}
 }

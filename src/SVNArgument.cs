@@ -1,7 +1,10 @@
 using System;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// Wraps a command-line argument in double quotes and escapes any quotes inside; null becomes "".
+/// Backslashes before a quote or at the end are doubled so they do not escape it: C:\dir\ becomes
+/// "C:\dir\\".
 /// </summary>
 public static class SVNArgument
 {
@@ -9,6 +12,6 @@ public static class SVNArgument
 	{
 		if (value == null)
 			value = string.Empty;
-		return "\"" + value.Replace("\"", "\\\"") + "\"";
+		return "\"" + Regex.Replace(Regex.Replace(value, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
 	}
 }

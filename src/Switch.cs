@@ -12,11 +12,11 @@ public class Switch : SVN
     {
         if (_rev == -1)
         {
-            return "switch " + " --username " + QuoteArgument(_username) + " --password " + QuoteArgument(_password) + " --non-interactive --no-auth-cache --ignore-ancestry " + QuoteArgument(_URL) + " \"" + _directory + "\"";
+            return "switch " + " --username " + QuoteArgument(_username) + " --password " + QuoteArgument(_password) + " --non-interactive --no-auth-cache --ignore-ancestry " + QuoteArgument(_URL) + " " + QuoteArgument(_directory);
         }
         else
         {
-            return "switch " + " --username " + QuoteArgument(_username) + " --password " + QuoteArgument(_password) + " --revision " + _rev + " --non-interactive --no-auth-cache --ignore-ancestry " + QuoteArgument(_URL) + " \"" + _directory + "\"";
+            return "switch " + " --username " + QuoteArgument(_username) + " --password " + QuoteArgument(_password) + " --revision " + _rev + " --non-interactive --no-auth-cache --ignore-ancestry " + QuoteArgument(_URL) + " " + QuoteArgument(_directory);
         }
     } 
 }

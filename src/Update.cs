@@ -13,11 +13,11 @@ public class Update : SVN
         {
             // --accept theirs-conflict resolves conflicting hunks with the repository text. The
             // depth is passed unquoted, so it must be a single word.
-            return "update " + "--username " + QuoteArgument(_username) + " --password " + QuoteArgument(_password) + " --non-interactive --no-auth-cache --accept theirs-conflict --set-depth " + _depth + " \"" + _directory + "\"";
+            return "update " + "--username " + QuoteArgument(_username) + " --password " + QuoteArgument(_password) + " --non-interactive --no-auth-cache --accept theirs-conflict --set-depth " + _depth + " " + QuoteArgument(_directory);
         }
         else
         {
-            return "update " + "--username " + QuoteArgument(_username) + " --password " + QuoteArgument(_password) + " --revision " + _rev + " --non-interactive --no-auth-cache --accept theirs-conflict --set-depth " + _depth + " \"" + _directory + "\"";
+            return "update " + "--username " + QuoteArgument(_username) + " --password " + QuoteArgument(_password) + " --revision " + _rev + " --non-interactive --no-auth-cache --accept theirs-conflict --set-depth " + _depth + " " + QuoteArgument(_directory);
         }
     }
 }

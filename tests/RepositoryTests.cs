@@ -97,6 +97,27 @@ public class RepositoryTests
     }
 
     [Fact]
+    public void SvnCommandsTakeAFolderEndingInABackslash()
+    {
+        TestRoot root = NewRoot();
+        root.Commit("two", "trunk/Application/SMKVersion.txt", "1\n", "b/Application/SMKVersion.txt", "2\n");
+        TestRoot.Exec("cp", "-a \"" + root.In("repository") + "\" \"" + root.In("moved") + "\"");
+        root.Enter();
+        SVNManager svn = MonoSingleton<SVNManager>.Instance;
+        svn.setParameters(root.RepositoryUrl + "/trunk", "launcher", "launcher", "", "svn.exe");
+        string dir = ".\\DownloadCache\\Application\\";
+        Assert.Empty(svn.CheckOut(dir, "/Application"));
+        Assert.Empty(svn.CleanUp(dir));
+        Assert.Empty(svn.Switch(dir, "", root.RepositoryUrl + "/b/Application"));
+        Assert.Empty(svn.Relocate(dir, "", "file://" + root.In("moved") + "/b/Application"));
+        Assert.Empty(svn.UpdateDepth(dir, "-1"));
+        File.WriteAllText(root.In("DownloadCache/Application/SMKVersion.txt"), "changed");
+        Assert.Empty(svn.Revert(dir));
+        Assert.Equal("2", File.ReadAllText(root.In("DownloadCache/Application/SMKVersion.txt")).Trim());
+        Assert.Equal("file://" + root.In("moved") + "/b/Application", svn.Info(dir).infoURL);
+    }
+
+    [Fact]
     public void IncoherentDownloadOrNoConnectionRunsTheMalformedRoutine()
     {
         TestRoot root = NewRoot();
