@@ -77,6 +77,7 @@ public abstract class SVN
         process.WaitForExit();
 
         logReader.readRestSVN(process);
+        process.Dispose();
 
         return GetErrors();
     }
@@ -99,6 +100,7 @@ public abstract class SVN
         process.WaitForExit();
 
         logReader.readRestSVN(process);
+        process.Dispose();
 
         // The callback gets every error collected by this instance's log reader, including errors
         // from any earlier run on the same instance.
