@@ -187,11 +187,11 @@ public class UpdaterStatus : MonoSingleton<UpdaterStatus>
             LogError(e.ToString());
         }
 
-        // These three static variables must already be assigned by now; a null one throws and
-        // skips the svn kill and the variable reset.
-        UserAuthorization.deactivateVariable();
-        latestVersion.deactivateVariable();
-        restartWhenReady.deactivateVariable();
+        // These three static variables are unassigned when the launcher quits before
+        // InitUpdaterVariables.
+        if (ObjectUtil.IsNotNull(UserAuthorization)) UserAuthorization.deactivateVariable();
+        if (ObjectUtil.IsNotNull(latestVersion)) latestVersion.deactivateVariable();
+        if (ObjectUtil.IsNotNull(restartWhenReady)) restartWhenReady.deactivateVariable();
         ProcessManager.Instance.KillProcessByNameCMD("svn.exe");
         // Resets the per-user state variable to "Empty" so the next run does not pick up a stale
         // state.

@@ -18,8 +18,14 @@ public class StartAndLicenceTests
     [Fact]
     public void StartGuardsRefuseSmksimAndASecondLauncherSeeSecondExecutionAndKillLeftovers()
     {
-        // Mono takes Environment.UserName from USER, as a session of that account sets it.
-        string output = TestRoot.Exec("env", "USER=SMKSim mono --debug \"" + LauncherExe + "\"", new TestRoot().Dir, 120000, true);
+        // Mono takes Environment.UserName from USER, as a session of that account sets it. A launcher
+        // that stops before its variables are made still kills svn when it quits.
+        string output;
+        using (Process svn = TestRoot.Dummy("svn"))
+        {
+            output = TestRoot.Exec("env", "USER=SMKSim mono --debug \"" + LauncherExe + "\"", new TestRoot().Dir, 120000, true);
+            Assert.True(svn.WaitForExit(5000), "svn still runs after the launcher quit");
+        }
         Assert.Contains("Error code 8.4", output);
         Assert.Contains("[FSM] Error", output);
         Assert.DoesNotContain("[FSM] Start.3", output);
