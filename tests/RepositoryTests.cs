@@ -2,6 +2,8 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using HutongGames.PlayMaker;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -201,6 +203,11 @@ public class RepositoryTests
         Assert.DoesNotContain("FATAL ERROR", output);
         Assert.Equal("1.0.0", Version(root));
         Assert.Equal("mine", File.ReadAllText(root.In("Application/user.cfg")));
+        // The same failure in process: the label keeps the recovered version.
+        root.Enter();
+        Fsm fsm = Launcher.BuildFsm(new GameObject("Updater").AddComponent<PlayMakerFSM>().Fsm);
+        Assert.True(PlayerLoop.Run(() => fsm.Finished, 60));
+        Assert.StartsWith("Version: 1.0.0\n", UpdaterStatus.Instance.VersionLabel.text);
 
         File.Delete(root.In("old"));
         Assert.Contains("[FSM] Application.Install.5", root.Run());

@@ -57,8 +57,9 @@ namespace Updater.PlayMaker.Actions
 				UpdaterStatus.Instance.rootPathManager.setChangedRepository();
 				
 				// During an updater self-upgrade, launch flags and the version label stay
-				// untouched, because the new updater instance finishes the job.
-				if(!UpdaterStatus.Instance.upgrading.isUpgradingUpdater())
+				// untouched, because the new updater instance finishes the job; after a move
+				// error they stay too, as the old directories were recovered.
+				if(!UpdaterStatus.Instance.upgrading.isUpgradingUpdater() && !UpdaterStatus.Instance.rootPathManager.IsThereAnErrorMoving())
 				{
     			    UpdaterStatus.InstallButtonImplemented.destroyVariable(); 
     			    UpdaterStatus.UserAuthorization.deactivateVariable();       
