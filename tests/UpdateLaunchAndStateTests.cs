@@ -57,6 +57,12 @@ public class UpdateLaunchAndStateTests
         Thread.Sleep(500);
         Assert.Single(File.ReadAllLines(started));
 
+        // An install while the simulator runs is notified the old way, and the flag says so.
+        FsmBool oldUpdate = new FsmBool();
+        RunStates(new ChangeUpdaterState { state = new FsmEnum(UpdaterStates.Moving), upgrading = new FsmEnum(UpdaterModes.UpdatingApplication) },
+            new InitUpdaterVariables(), new OldNotifyUpdate { isOldUpdate = oldUpdate });
+        Assert.True(oldUpdate.Value);
+
         File.Delete(started);
         foreach (string why in new[] { "broken", "not allowed", "refused" })
         {

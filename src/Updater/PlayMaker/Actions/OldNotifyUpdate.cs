@@ -15,6 +15,10 @@ namespace Updater.PlayMaker.Actions
 		public override void OnEnter()
 		{
 			base.OnEnter();
+			if(ObjectUtil.IsNotNull(isOldUpdate))
+			{
+				isOldUpdate.Value=false;
+			}
 			// The old notification is used only without the install-button flow, outside a
 			// self-upgrade, and while the app is running.
 			if(!UpdaterStatus.InstallButtonImplemented.isActive() || !Cerberus.RequiresUserAuthorization())
@@ -35,12 +39,6 @@ namespace Updater.PlayMaker.Actions
 					}
 					
 				}
-			}
-			// This runs on every path, so the flag is reset to false even right after it was set
-			// true above.
-			if(ObjectUtil.IsNotNull(isOldUpdate))
-			{
-				isOldUpdate.Value=false;
 			}
 			KeepOnAction();
 			
