@@ -92,10 +92,7 @@ public class RepositoryPath{
 				repoConfig.Log (path + ": Revision: " + revision + ". Wrong URL '" + this.URL + "'");
 				checkRevisionError = true;
 				manager.setRepositoryError ();
-			}
-			// If the converted URL is null this line throws, because the guard above only logs and
-			// does not return.
-			if (!string.IsNullOrEmpty (correctURL) && !this.URL.Equals (correctURL)) {
+			} else if (!string.IsNullOrEmpty (correctURL) && !this.URL.Equals (correctURL)) {
 				console.LogWarning ("Warning: " + path + ": Wrong URL '" + this.URL + "' correct URL:'" + correctURL + "'");
 				repoConfig.Log (path + ": Wrong URL '" + this.URL + "' correct URL:'" + correctURL + "'");
 				checkRevisionError = true;

@@ -158,7 +158,7 @@ public class RepositoryPathManager
     {
         if (!string.IsNullOrEmpty(Cerberus.GetRequiredVersionID()))
         {
-            return MainList.Where(p => p.CorrectSMKVersionFile()).ToArray();
+            return MainList.Where(p => !p.CorrectSMKVersionFile()).ToArray();
         }
         return null;
     }
@@ -189,7 +189,7 @@ public class RepositoryPathManager
         // An empty rev means the first path's revision becomes the reference every other path must
         // match.
         string revision = rev;
-        if (revision.Equals(-1))
+        if (revision.Equals("-1"))
         {
             revision = string.Empty;
         }

@@ -51,7 +51,7 @@ public class UpdaterRepositoryPath : RepositoryPath
 		if (filemanager.existDirectory(tempDirectory + path) && !this.manager.isTempFolderValid ()) 
 			filemanager.DeleteDirectory (tempDirectory + path);
 		// Moviendo 
-		else if (everythingOK) {
+		if (everythingOK) {
 
 			// Intercambio de SVN
 			if (filemanager.MoveDirectory (svnFolder, tempSvnFolder)) {
