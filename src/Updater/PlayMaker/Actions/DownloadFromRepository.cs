@@ -141,6 +141,8 @@ namespace Updater.PlayMaker.Actions
 					PrintSVNErrors("Relocate", rootPath.absoluteRepositoryPath(), relocateErrors);
 					updatercourier.addsubPercentage(piece/7.0f);
 				}
+				else
+					updatercourier.addsubPercentage(2.0f*piece/7.0f);
 				// This re-verifies the working copy when it still needs a checkout, its URL is
 				// wrong, or any of cleanup, switch or relocate returned errors.
 				if (svn.IsCheckoutNeeded(rootPath.absoluteRepositoryPath()) || !rootPath.getURL().Equals(rootPath.getcorrectURL()) || (ObjectUtil.IsNotNull(relocateErrors) && relocateErrors.Length > 0) || (ObjectUtil.IsNotNull(switchErrors) && switchErrors.Length > 0) || (ObjectUtil.IsNotNull(cleanUpErrors) && cleanUpErrors.Length>0))

@@ -156,13 +156,14 @@ namespace Updater.PlayMaker.Actions
 					PrintSVNErrors ("Update", rootPath.absoluteRepositoryPath (), errorsUpdate);
 
 					// On a lost connection the path is deleted and marked with an error before the
-					// error treatment starts, yet the revert and move below still run.
+					// error treatment starts, and the revert and move below are skipped.
 					if (errorsUpdate.Any (p => p.ErrorKey == SVNErrorKey.BadConnection)) {
 						
 						LogError ("Bad Connection in " + rootPath.absoluteRepositoryPath () + ". Treatment launched.", false, null, "");
 						rootPath.DeletePath ();
 						rootPath.seterror ("E730060");
 						TreatUpdaterError (7);
+						return;
 					}
 						
 				}
