@@ -92,7 +92,9 @@ public class RepositoryPath{
 				repoConfig.Log (path + ": Revision: " + revision + ". Wrong URL '" + this.URL + "'");
 				checkRevisionError = true;
 				manager.setRepositoryError ();
-			} else if (!string.IsNullOrEmpty (correctURL) && !this.URL.Equals (correctURL)) {
+			}
+			// The expected URL is the receiver, so a null converted URL is reported here too.
+			if (!string.IsNullOrEmpty (correctURL) && !correctURL.Equals (this.URL)) {
 				console.LogWarning ("Warning: " + path + ": Wrong URL '" + this.URL + "' correct URL:'" + correctURL + "'");
 				repoConfig.Log (path + ": Wrong URL '" + this.URL + "' correct URL:'" + correctURL + "'");
 				checkRevisionError = true;
