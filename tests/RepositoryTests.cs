@@ -8,8 +8,8 @@ using Xunit;
 
 /// <summary>
 /// Jobs 5-8 of issue 10 through Launcher.exe runs with Branch -1 (download and update without the
-/// licence manager): repository check, download, revert to temp, install; and, in process, the file
-/// moves and checksums they rest on.
+/// licence manager): repository check, download, revert to temp, install; and, in process, the svn
+/// commands, file moves and checksums they rest on, and an install's recovery from a move error.
 /// </summary>
 public class RepositoryTests
 {
