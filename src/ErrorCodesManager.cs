@@ -190,12 +190,12 @@ public static class ErrorCodesManager
     }
 
     static string GetErrorMessage(string groupErrorCode, string errorCode, string internalMessage) {
-        string description = GerErrorDescription(groupErrorCode + "." + errorCode);
+        string description = GetErrorDescription(groupErrorCode + "." + errorCode);
 
         // If the description is not found, a search considering only the error code is performed
         if (description == null)
         {
-            description = GerErrorDescription(errorCode);
+            description = GetErrorDescription(errorCode);
         }
 
         if (!string.IsNullOrEmpty(description)) {
@@ -220,7 +220,7 @@ public static class ErrorCodesManager
         return CLocalizationServer.Get("error_code") + " " + groupErrorCode + "." + errorCode + ":\n" + description;
     }
 
-    public static string GerErrorDescription(string errorCode)
+    public static string GetErrorDescription(string errorCode)
     {
         if (m_ErrorMessageDictionary == null) {
             LoadErrorDescriptions();

@@ -291,15 +291,15 @@ public class FileReader {
 
         foreach (string str in strings)
         {
-            var str2 = str.TrimEnd(' ').TrimStart(' ');
-            if (!str2.StartsWith("#"))
+            var trimmed = str.TrimEnd(' ').TrimStart(' ');
+            if (!trimmed.StartsWith("#"))
             {
                 string[] keyValue = new string[2];
-                int equalSignPosition = str2.IndexOf('=');
+                int equalSignPosition = trimmed.IndexOf('=');
                 if (equalSignPosition > 0)
                 {
-                    keyValue[0] = str2.Substring(0, equalSignPosition).TrimEnd(' ').TrimStart(' ');
-                    keyValue[1] = str2.Substring(equalSignPosition+1).TrimEnd(' ').TrimStart(' ').Replace("\\n", "\n");
+                    keyValue[0] = trimmed.Substring(0, equalSignPosition).TrimEnd(' ').TrimStart(' ');
+                    keyValue[1] = trimmed.Substring(equalSignPosition+1).TrimEnd(' ').TrimStart(' ').Replace("\\n", "\n");
 
                     if (dictionary.ContainsKey(keyValue[0]))
                     {

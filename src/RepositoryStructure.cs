@@ -299,10 +299,10 @@ public class RepositoryStructure
 	public List<string> GetAllExercisePaths (bool isRelativePath = false, bool isDownloadsPath = false) {
 		List<string> values = new List<string>();
 
-		// For each scenario exists
-		foreach (string scenario in exerciseBundlesRelativePaths) {
-			string scenarioPath = GetExercisePath(isRelativePath, isDownloadsPath) + "/" + scenario;
-			values.AddRange(FolderPaths(scenarioPath, false, true, false, false));
+		// For each exercise exists
+		foreach (string exercise in exerciseBundlesRelativePaths) {
+			string exercisePath = GetExercisePath(isRelativePath, isDownloadsPath) + "/" + exercise;
+			values.AddRange(FolderPaths(exercisePath, false, true, false, false));
 		}
 		
 		return values;

@@ -97,19 +97,19 @@ public class SavedParametersManager
 			File.Delete(rootpath);
 		}
 
-		using (StreamWriter outifle = new StreamWriter(rootpath))
+		using (StreamWriter outfile = new StreamWriter(rootpath))
 		{
-			outifle.WriteLine("<parameters>");
+			outfile.WriteLine("<parameters>");
 			
 			foreach(string mKey in parameters.Keys)
 			{
 				// The value is written as escaped element text. ReadFileParameters returns that
 				// text when there is no "value" attribute.
-				outifle.WriteLine("<parameter name=\"" + SecurityElement.Escape(mKey) + "\">" + SecurityElement.Escape(parameters[mKey]) + "</parameter>");
+				outfile.WriteLine("<parameter name=\"" + SecurityElement.Escape(mKey) + "\">" + SecurityElement.Escape(parameters[mKey]) + "</parameter>");
 			}
 			
-			outifle.WriteLine("</parameters>");
-			outifle.Close();
+			outfile.WriteLine("</parameters>");
+			outfile.Close();
 		}
 	}
 
@@ -141,17 +141,17 @@ public class SavedParametersManager
 			File.Delete(rootpath);
 		}
 
-		using (StreamWriter outifle = new StreamWriter(rootpath))
+		using (StreamWriter outfile = new StreamWriter(rootpath))
 		{
-			outifle.WriteLine("<parameters>");
+			outfile.WriteLine("<parameters>");
 			
 			foreach(string mKey in parameters.Keys)
 			{
-				outifle.WriteLine("<parameter name=\"" + SecurityElement.Escape(mKey) + "\">" + SecurityElement.Escape(parameters[mKey]) + "</parameter>");
+				outfile.WriteLine("<parameter name=\"" + SecurityElement.Escape(mKey) + "\">" + SecurityElement.Escape(parameters[mKey]) + "</parameter>");
 			}
 			
-			outifle.WriteLine("</parameters>");
-			outifle.Close();
+			outfile.WriteLine("</parameters>");
+			outfile.Close();
 		}
 	}
 	
