@@ -34,9 +34,8 @@ public static class SMKDiagnosticTool
     /// <returns>Returns the result of the check.</returns>
     public static int ReadCheckParametersResponse(string response)
     {
-        // -777 is also AuthenticationWebServices.internalErrorCode and is kept if the XML holds no
-        // RETURN_CODE.
-        int returnCode = -777;
+        // Kept if the XML holds no RETURN_CODE.
+        int returnCode = AuthenticationWebServices.internalErrorCode;
         string element = string.Empty, name = string.Empty;
         int state = 0;
         using (XmlReader reader = XmlReader.Create(new StringReader(response)))

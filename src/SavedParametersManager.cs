@@ -416,8 +416,6 @@ public class SavedParametersManager
 					if( indexOfUnderscore >= 0 && indexOfUnderscore < nameattr.Length)
 					{
 						string referencedTag = nameattr.Substring(0,indexOfUnderscore);
-						string targetName = nameattr.Substring(indexOfUnderscore + 1 );
-						
 						if ( targetTag.ToLower().Equals(referencedTag.ToLower()) && !parameters.ContainsKey(nameattr))
 						{
 							// The entry is stored under the full name, tag prefix included.

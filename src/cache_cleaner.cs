@@ -61,11 +61,9 @@ public class CacheCleaner
 
   public void addObsoletePath(string path)
   {
-    string path2;
     // Both the root-mapped path and the raw path are queued: with repository "R" and root "P",
     // "R\x" adds "P\x" then "R\x". A path without "R" is queued twice unchanged.
-    path2=path.Replace(repository,root);
-    ObsoleteFiles.Add(path2);
+    ObsoleteFiles.Add(path.Replace(repository,root));
     ObsoleteFiles.Add(path);
   }
 
