@@ -72,11 +72,11 @@ public class SMKDebug
             }
             Debug.Log(stackTrace);
         }
-        string movementMessage = (message == null ? string.Empty : message.ToString())
+        string fullMessage = (message == null ? string.Empty : message.ToString())
                     + (exception == null ? string.Empty : exception.Message)
                     + stackTrace;
         string titleMessage = (title == null ? string.Empty : "[" + title + "]")
-                + movementMessage;
+                + fullMessage;
 
         string timeStr = System.DateTime.Now.TimeOfDay.ToString();
         // Keeps "hh:mm:ss.fff", dropping the remaining fraction digits.
@@ -108,16 +108,16 @@ public class SMKDebug
             // reporting on.
             if (tag == SMKDebugTag.LAUNCHER || tag == SMKDebugTag.LAUNCHER_SYSTEM_CHECK || tag == SMKDebugTag.ERROR || tag == SMKDebugTag.SIMULATOR_INTERNAL_ERROR)
             {
-                SendLog(timeStr, title, movementMessage, tag, type, true, true);
+                SendLog(timeStr, title, fullMessage, tag, type, true, true);
             }
         }
     }
 
-    public static void SendLog(string timeStr, string tittle, string message, SMKDebugTag tag = SMKDebugTag.SIMULATOR, LogType type = LogType.Log, bool immediate = false, bool registerError = false)
+    public static void SendLog(string timeStr, string title, string message, SMKDebugTag tag = SMKDebugTag.SIMULATOR, LogType type = LogType.Log, bool immediate = false, bool registerError = false)
     {
-        SendLog(timeStr, tittle, message, tag.ToString(), type.ToString(), immediate, registerError);
+        SendLog(timeStr, title, message, tag.ToString(), type.ToString(), immediate, registerError);
     }
-    private static void SendLog(string timeStr, string tittle, string message, string tag = "", string type = "", bool immediate = false, bool registerError = false)
+    private static void SendLog(string timeStr, string title, string message, string tag = "", string type = "", bool immediate = false, bool registerError = false)
     {
         if (string.IsNullOrEmpty(message))
             return;
@@ -150,7 +150,7 @@ public class SMKDebug
         string messagesStr = string.Empty;
         try
         {
-            tag2Str = userStr + " " + productStr+ " " + versionStr + " " + timeStr + " " + type + "] " + tittle;
+            tag2Str = userStr + " " + productStr+ " " + versionStr + " " + timeStr + " " + type + "] " + title;
 
             int fragment = 1;
             int id = GetTraceID();

@@ -37,22 +37,22 @@ public class StateAnimateText : MonoSingleton<StateAnimateText>
 		//Wrap text into lines
 		string[] spliterStateText = stateText.Split (new string[]{ " " }, System.StringSplitOptions.RemoveEmptyEntries);
 		string returnedWord = string.Empty;
-		int lenghtChars = 0;
+		int lengthChars = 0;
 		for (int i = 0; i < spliterStateText.Length; i++)
         {
 			if (!string.IsNullOrEmpty(returnedWord))
             {
-				if (lenghtChars > 40)
+				if (lengthChars > 40)
                 {
 					returnedWord += "\n";
-					lenghtChars = 0;
+					lengthChars = 0;
 				} else 
 				{
 					returnedWord += " ";
 				}
 			}
 			returnedWord += spliterStateText [i];
-			lenghtChars += spliterStateText [i].Length;
+			lengthChars += spliterStateText [i].Length;
 		}
 		// Blank input keeps the raw text, for example spaces only.
 		if (!string.IsNullOrEmpty (returnedWord)) {

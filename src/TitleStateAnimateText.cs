@@ -32,24 +32,24 @@ public class TitleStateAnimateText : MonoSingleton<TitleStateAnimateText>
 		//Wrap text into lines
 		string[] spliterStateText = stateText.Split (new string[]{ " " }, System.StringSplitOptions.RemoveEmptyEntries);
 		string returnedWord = string.Empty;
-		int lenghtChars = 0;
+		int lengthChars = 0;
 		for (int i = 0; i < spliterStateText.Length; i++)
 		{
 			if (!string.IsNullOrEmpty(returnedWord))
 			{
 				// Same wrapping rule as StateAnimateText: a new line starts after more than 40
 				// characters not counting spaces.
-				if (lenghtChars > 40)
+				if (lengthChars > 40)
 				{
 					returnedWord += "\n";
-					lenghtChars = 0;
+					lengthChars = 0;
 				} else 
 				{
 					returnedWord += " ";
 				}
 			}
 			returnedWord += spliterStateText [i];
-			lenghtChars += spliterStateText [i].Length;
+			lengthChars += spliterStateText [i].Length;
 		}
 		if (!string.IsNullOrEmpty (returnedWord)) {
 			stateText = returnedWord;
