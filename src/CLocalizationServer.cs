@@ -28,8 +28,8 @@ public abstract class CLocalizationServer : CServer
     {
         return m_Singleton;
     }
-    public abstract void NotStaticLoadLanguageFile(string fileName, string dictionaryName = "Common");
-    public abstract void NotStaticUnloadLanguageFile(string dictionaryName = "Common");
+    public abstract void NotStaticLoadLanguageFile(string fileName, string dictionaryName = COMMON_LANGUAGE_TEXTS_DICTIONARY_NAME);
+    public abstract void NotStaticUnloadLanguageFile(string dictionaryName = COMMON_LANGUAGE_TEXTS_DICTIONARY_NAME);
     public abstract void NotStaticLoadLanguageFiles(Dictionary<string, string> dictionaryFileNamesOfNames);
     public abstract void NotStaticUnloadLanguageFiles(List<string> dictionaryNames);
     public abstract string NotStaticGet(string key, Dictionary<string, string> variables = null);
@@ -40,11 +40,11 @@ public abstract class CLocalizationServer : CServer
     /// The load and unload wrappers have no singleton check and throw if no instance has woken yet,
     /// unlike the getters below.
     /// </summary>
-    public static void LoadLanguageFile(string fileName, string dictionaryName = "Common")
+    public static void LoadLanguageFile(string fileName, string dictionaryName = COMMON_LANGUAGE_TEXTS_DICTIONARY_NAME)
     {
         m_Singleton.NotStaticLoadLanguageFile(fileName, dictionaryName);
     }
-    public static void UnloadLanguageFile(string dictionaryName = "Common")
+    public static void UnloadLanguageFile(string dictionaryName = COMMON_LANGUAGE_TEXTS_DICTIONARY_NAME)
     {
         m_Singleton.NotStaticUnloadLanguageFile(dictionaryName);
     }

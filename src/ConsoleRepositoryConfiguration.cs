@@ -307,12 +307,10 @@ public class ConsoleRepositoryConfiguration : MonoSingleton<ConsoleRepositoryCon
 
 		// Each non-empty message stays in the list, and the whole red block is rebuilt from it, so
 		// the cost grows with the number of messages.
-		string title = message;
-
 		// Null or empty messages are dropped and leave the block unchanged.
 		if (!string.IsNullOrEmpty(message))
 		{
-			_FailureList.Add(title);
+			_FailureList.Add(message);
 
             // Build Failure List
             FailureRepo = string.Empty;

@@ -90,7 +90,7 @@ public class PercentageProgressBar : MonoSingleton<PercentageProgressBar>
                 backgroundCurrentRect = new Rect(pos.x - 1 * middle_line_size, pos.y - 1 * middle_line_size, size.x + 2 * middle_line_size, size.y + 2 * middle_line_size);
                 
                 // A 30 px label centred vertically on the bar.
-                textCurrentRect = new Rect(new Rect(pos.x, pos.y + size.y / 2f - 15, size.x, 30));
+                textCurrentRect = new Rect(pos.x, pos.y + size.y / 2f - 15, size.x, 30);
 
             }
             catch (Exception err)

@@ -135,10 +135,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Rect(Rect source) : this(source.x, source.y, source.width, source.height)
-        {
-        }
-
         public float x { get; set; }
 
         public float y { get; set; }
