@@ -393,10 +393,10 @@ public class RepositoryPathManager
 
     private void deleteObsoleteRepositoryInstallation()
     {
-        string[] subdircs = filemanager.ObtainSubDirectories(repositoryRootPath);
+        string[] subdirs = filemanager.ObtainSubDirectories(repositoryRootPath);
         // The cleaner's queue is emptied first so only folders found in this scan get queued.
         cachecleaner.clearfilestodelete();
-        foreach (string subdir in subdircs)
+        foreach (string subdir in subdirs)
         {
             deleteObsoleteDirectoriesExeRec(subdir, repositoryRootPath, true);
         }
@@ -461,8 +461,8 @@ public class RepositoryPathManager
                  {
                      console.Log("RepositoryPathManager: Deleting files at path: " + path);
                      filemanager.deleteFilesInaDirectory(path, "");
-                     string[] subdircs = filemanager.ObtainSubDirectories(path);
-                     foreach (string subdir in subdircs)
+                     string[] subdirs = filemanager.ObtainSubDirectories(path);
+                     foreach (string subdir in subdirs)
                      {
                          deleteObsoleteDirectoriesExeRec(subdir, root, addpath);
                      }

@@ -68,19 +68,14 @@ public class SVNManager : MonoSingleton<SVNManager>
 
     public SVNError[] Relocate(string dir, string svnDir = "", string correct_URL = "", string depth = "")
     {
-        ConsoleAnimateText log = ConsoleAnimateText.Instance;
         Relocate svnOperation = new Relocate(this, _svnName, _svnPath, _username, _password, _rev, string.IsNullOrEmpty(correct_URL) ? _URL + svnDir : correct_URL, dir);
-        SVNError[] return_errors = svnOperation.SVNOperation();
-        return return_errors;
+        return svnOperation.SVNOperation();
     }
 
     public SVNError[] Switch(string dir, string svnDir = "", string correct_URL = "", bool files=false)
     {
-        ConsoleAnimateText log = ConsoleAnimateText.Instance;
         Switch svnOperation = new Switch(this, _svnName, _svnPath, _username, _password, _rev, string.IsNullOrEmpty(correct_URL) ? _URL + svnDir : correct_URL, dir);
-        SVNError[] return_errors = svnOperation.SVNOperation();
-       
-        return return_errors;
+        return svnOperation.SVNOperation();
     }
 
     public SVNError[] RevertNoDepth(string dir, string depth)
