@@ -151,7 +151,7 @@ public class ProcessManager
 	/// <summary>
 	/// Starts the ScnUpdater.bat copied to the install root, through the system shell.
 	/// </summary>
-	public void LaunchSncUpdater()
+	public void LaunchScnUpdater()
 	{
 		StartInShell(UpdaterBatchFileName, Directory.GetCurrentDirectory(), UpdaterBatchFileName, UpdaterBatchFileName);
 	}

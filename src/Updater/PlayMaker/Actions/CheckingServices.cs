@@ -23,22 +23,22 @@ namespace Updater.PlayMaker.Actions
             try
             {
                 Log("SystemCheck Start");
-                WS wS = new SystemCheckLauncherWS();
-                WS.WSResult wSResult = wS.SynchronousExecution();
+                WS systemCheck = new SystemCheckLauncherWS();
+                WS.WSResult result = systemCheck.SynchronousExecution();
                 // A return code of 1 is only logged; codes above 1 end the launch.
-                if (wSResult.GetReturnCode() > 0)
+                if (result.GetReturnCode() > 0)
                 {
-                    if (wSResult.GetReturnCode() > 1)
+                    if (result.GetReturnCode() > 1)
                     {
-                        LogError("SystemCheck: Wrong installation: " + wSResult.GetReturnCode(), true);
+                        LogError("SystemCheck: Wrong installation: " + result.GetReturnCode(), true);
                         mustKill = true;
-                        codError = wSResult.GetReturnCode();
-                        msgError = wSResult.GetResultMessage();
+                        codError = result.GetReturnCode();
+                        msgError = result.GetResultMessage();
                     }
 
-                    Log("SystemCheck.result:" + wSResult.GetReturnCode() + ", SystemCheck.message" + wSResult.GetResultMessage());
+                    Log("SystemCheck.result:" + result.GetReturnCode() + ", SystemCheck.message" + result.GetResultMessage());
 
-                    JALTALORDebug.Log("SystemCheck.result:" + wSResult.GetReturnCode() + ", SystemCheck.message" + wSResult.GetResultMessage(), "ERROR systemCheck " + wSResult.GetReturnCode(), JALTALORDebugTag.LAUNCHER_SYSTEM_CHECK, null, false);
+                    JALTALORDebug.Log("SystemCheck.result:" + result.GetReturnCode() + ", SystemCheck.message" + result.GetResultMessage(), "ERROR systemCheck " + result.GetReturnCode(), JALTALORDebugTag.LAUNCHER_SYSTEM_CHECK, null, false);
                 }
             }
             catch (Exception e)

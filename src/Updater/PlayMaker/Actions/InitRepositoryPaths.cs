@@ -66,8 +66,8 @@ namespace Updater.PlayMaker.Actions
 				}
 				else
 				{
-					yield return StartCoroutine(CheckRevisionAync(MonoSingleton<SVNManager>.Instance, MonoSingleton<UpdaterStatus>.Instance.AppPathManager));
-					yield return StartCoroutine(CheckRevisionAync(MonoSingleton<SVNManager>.Instance, MonoSingleton<UpdaterStatus>.Instance.UpdaterPathManager));
+					yield return StartCoroutine(CheckRevisionAsync(MonoSingleton<SVNManager>.Instance, MonoSingleton<UpdaterStatus>.Instance.AppPathManager));
+					yield return StartCoroutine(CheckRevisionAsync(MonoSingleton<SVNManager>.Instance, MonoSingleton<UpdaterStatus>.Instance.UpdaterPathManager));
 				}
 				Percentage = 0;
 				// The root manager is built by joining the app and updater lists, so it covers
@@ -89,7 +89,7 @@ namespace Updater.PlayMaker.Actions
 				}
 				else
 				{
-					yield return StartCoroutine(CheckRevisionAync(MonoSingleton<SVNManager>.Instance, MonoSingleton<UpdaterStatus>.Instance.rootPathManager));
+					yield return StartCoroutine(CheckRevisionAsync(MonoSingleton<SVNManager>.Instance, MonoSingleton<UpdaterStatus>.Instance.rootPathManager));
 					MonoSingleton<UpdaterStatus>.Instance.rootPathManager.SetCheckedURL();
 				}
 				console.LogWarning("UpdaterStatus: InitRepositorySVN !isCheckedURL");
@@ -203,7 +203,7 @@ namespace Updater.PlayMaker.Actions
 			rootPathManager.SetCheckedURL();
 		}
 		
-		protected IEnumerator CheckRevisionAync(SVNManager svn, RepositoryPathManager rootPathManager)
+		protected IEnumerator CheckRevisionAsync(SVNManager svn, RepositoryPathManager rootPathManager)
 		{
 			MonoSingleton<ConsoleRepositoryConfiguration>.Instance.ClearConsole();
 			

@@ -39,7 +39,7 @@ namespace Updater.PlayMaker.Actions
 			if(updaterstatus.upgrading.isUpgradingUpdater() || updaterstatus.rootPathManager.IsLauncherInstallationNeeded())
 			{
 				processmanager.KillRemoteCommand();
-				processmanager.LaunchSncUpdater();
+				processmanager.LaunchScnUpdater();
 				LogControl("RevertingFromRepository: Launcher is exiting -- Updating updater");			
 				// FinishAction still runs after Quit, because Quit does not return immediately.
 				Application.Quit();

@@ -117,11 +117,11 @@ namespace Updater.PlayMaker.Actions
 
 		private void  RevertToTemp (SVNManager svn, RepositoryPath rootPath)
 		{
-			int num = 1;
+			int step = 1;
 			int count = 2;
 			string rootPathabsolute = rootPath.absoluteRepositoryPath ();
 
-			LogSub ("upd_revert>>" + CLocalizationServer.Get ("upd_revert") + "(" + num++ + "/" + count + "): " + rootPath.getpath (), null, "");
+			LogSub ("upd_revert>>" + CLocalizationServer.Get ("upd_revert") + "(" + step++ + "/" + count + "): " + rootPath.getpath (), null, "");
 
 			// The working copy is reverted only when its temp folder is not valid or the updater
 			// itself is being upgraded; otherwise only the status text changes before the move.
@@ -193,7 +193,7 @@ namespace Updater.PlayMaker.Actions
 
 
 
-			LogSub ("upd_checking_file>>" + CLocalizationServer.Get ("upd_checking_file") + "(" + num++ + "/" + count + "): " + rootPath.getpath (), null, "");
+			LogSub ("upd_checking_file>>" + CLocalizationServer.Get ("upd_checking_file") + "(" + step++ + "/" + count + "): " + rootPath.getpath (), null, "");
 			rootPath.moveDirectoryWithoutSVN ();
 		}
 		
